@@ -1,0 +1,168 @@
+using System.IO;
+using System.Net;
+using System.Xml;
+using System.Web;
+
+using log4net;
+using CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
+using CyveVo.iMedDocument.SupportLibrary.ToolkitWSProxy;
+using Newtonsoft.Json;
+using System.Windows.Forms;
+
+namespace CyveVo.iMedDocument.SupportLibrary.Communication
+{
+    /// <summary>
+    /// 
+    /// </summary>
+    public class WebServiceCommunicationManager : BaseWebCommunicationManager
+    {
+        private static readonly ILog _Log = LogManager.GetLogger(typeof(WebServiceCommunicationManager));
+        
+        private ToolkitCommander _proxy = new ToolkitCommander();
+
+        #region Public functions
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <returns></returns>
+        public override Stream GetStreamResponse()
+        {
+            MemoryStream memoryStream = null;
+
+            try
+            {
+                // The unencoded form is needed because the text is parsed as XML next; with JSON
+                // output LoadXml fails.
+                string responseXml = _requestBuilder.GetToolkitRequest(false);
+                
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(responseXml);
+
+                // The whole reply is held in memory before the stream is returned.
+                memoryStream = new MemoryStream(_proxy.GetByteArrayResponseForRequest(doc.DocumentElement));
+                return memoryStream;
+            }
+            catch (WebException wex)
+            {
+                _Log.Error(wex);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <returns></returns>
+        public override string GetStringResponse()
+        {
+            // The parameterless overload URL-encodes the XML, so LoadXml here gets the encoded
+            // text unless a template is set.
+            string responseXml = _requestBuilder.GetToolkitRequest();
+
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(responseXml);
+
+            return _proxy.GetStringResponseForRequest(doc.DocumentElement);
+        }
+
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <returns></returns>
+        public override XmlDocument GetXmlResponse()
+        {
+            XmlDocument dataConvertedToXML = null;
+            string responseXml = _requestBuilder.GetToolkitRequest(false);
+
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(responseXml);
+
+            string convertedToString = _proxy.GetStringResponseForRequest(doc.DocumentElement);
+            dataConvertedToXML = new XmlDocument();
+            // A null resolver stops the reply from loading external DTDs or entities.
+            dataConvertedToXML.XmlResolver = null;
+            dataConvertedToXML.LoadXml(convertedToString);
+
+            return dataConvertedToXML;
+        }
+
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <returns></returns>
+        public override JavaScriptObject GetJsonResponse()
+        {
+            // This changes the builder's output format for every later request too, not just this
+            // one.
+            _requestBuilder.OutputFormat = "json";
+            string content = GetStringResponse();
+
+            // The cast throws if the reply is not a JSON object.
+            JavaScriptObject obj = (JavaScriptObject) JavaScriptConvert.DeserializeObject(content);
+            return obj;
+        }
+
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <param name="state"></param>
+        public override void FireAndForget(AsyncRequestState state)
+        {
+            try
+            {
+                string responseXml = _requestBuilder.GetToolkitRequest(false);
+
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(responseXml);
+
+                // The handler is added on every call and each completion removes one copy; with
+                // calls overlapping, each completion still logs once per remaining copy.
+                _proxy.GetByteArrayResponseForRequestCompleted += new GetByteArrayResponseForRequestCompletedEventHandler(AsyncRequestComplete);
+                // The state object is passed as the user token only; nothing here aborts or times
+                // out the call.
+                _proxy.GetByteArrayResponseForRequestAsync(doc.DocumentElement, state);
+            }
+            catch (WebException wex)
+            {
+                _Log.Error(wex);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void AsyncRequestComplete(object sender, GetByteArrayResponseForRequestCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                _Log.Warn("Asynchronous request failed.", e.Error);
+            }
+            else
+            {
+                _Log.Info("Asynchronous request complete.");
+            }
+
+            // Removing with a new delegate works because delegates with the same target and method
+            // are equal.
+            _proxy.GetByteArrayResponseForRequestCompleted -= new GetByteArrayResponseForRequestCompletedEventHandler(AsyncRequestComplete);
+        }
+
+        #endregion
+
+        #region Public properties
+
+        /// <summary>
+        /// 
+        /// </summary>
+        public string WebResourceURI
+        {
+            // Sets the address for all later proxy calls, including ones already subscribed.
+            get { return _proxy.Url; }
+            set { _proxy.Url = value; }
+        }
+        #endregion
+    }
+}

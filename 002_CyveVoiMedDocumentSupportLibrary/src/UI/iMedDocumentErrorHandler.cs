@@ -1,0 +1,21 @@
+using System.Xml;
+using System.Windows.Forms;
+using CyveVo.iMedDocument.SupportLibrary.Logging;
+
+namespace CyveVo.iMedDocument.SupportLibrary.UI
+{
+    public class iMedDocumentErrorHandler
+    {
+        public iMedDocumentErrorHandler()
+        {
+
+        }
+
+        /// <summary>
+        /// Has no body; calling it does nothing.
+        /// </summary>
+        public static void DisplayServerErrorMessage(XmlDocument pErrorDOM)
+        {
+        }
+    }
+}
