@@ -12,6 +12,23 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             SignatureCleared                            = 328
         }
 
+        /// <summary>
+        /// Kind of fire-and-forget request, carried in AsyncRequestState.RequestType.
+        /// </summary>
+        public enum RequestType
+        {
+            Other
+        }
+
+        /// <summary>
+        /// Subtype of an Other request, carried in AsyncRequestState.RequestSubType.
+        /// </summary>
+        public enum OtherSubType
+        {
+            ClearSignature,
+            CompleteSignature
+        }
+
         public enum ProxyServerType
         {
             None                                        = 0,

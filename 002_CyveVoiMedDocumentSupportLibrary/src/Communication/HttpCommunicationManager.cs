@@ -7,7 +7,7 @@ using System.Xml;
 using Newtonsoft.Json;
 
 using log4net;
-using CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
+using static CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
 
 namespace CyveVo.iMedDocument.SupportLibrary.Communication
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.Collections.Generic;
 
-using CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
+using static CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
 
 namespace CyveVo.iMedDocument.SupportLibrary.Communication
 {

@@ -10,7 +10,6 @@ using CyveVo.iMedDocument.SupportLibrary.Common;
 using CyveVo.iMedDocument.SupportLibrary.UI;
 using log4net;
 using System.Diagnostics;
-using CyveVo.iMedDocument.SupportLibrary.Common.Exceptions;
 
 #endregion
 
@@ -412,6 +411,26 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
 
             _Log.Debug("GetDocumentPDF completed successfully.");
             return mStream;
+        }
+
+
+        /// <summary>
+        /// Retrieves a document PDF stream with the given fields' values, sent as one JSON array
+        /// of the serialized fields.
+        /// </summary>
+        /// <param name="pArgs"></param>
+        /// <param name="pFields"></param>
+        /// <returns></returns>
+        public Stream GetDocumentPDF(DocumentRequestEventArgs pArgs, List<ToolkitField> pFields)
+        {
+            var serializer = new JsonFieldSerialization();
+            var fieldArray = new JavaScriptArray();
+            foreach (ToolkitField field in pFields)
+            {
+                fieldArray.Add(serializer.SerializeField(field));
+            }
+
+            return GetDocumentPDF(pArgs, JavaScriptConvert.SerializeObject(fieldArray), pArgs.IsUpdateDocumentRequest);
         }
 
 

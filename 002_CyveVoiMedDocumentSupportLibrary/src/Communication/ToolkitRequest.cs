@@ -4,7 +4,7 @@ using System.Collections.Specialized;
 
 using CyveVo.iMedDocument.SupportLibrary.Common.Settings;
 
-using CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
+using static CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
 
 namespace CyveVo.iMedDocument.SupportLibrary.Communication
 {

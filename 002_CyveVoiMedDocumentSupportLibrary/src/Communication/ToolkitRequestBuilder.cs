@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using System.Collections.Generic;
 
-using CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
+using static CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
 using CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions;
 using Newtonsoft.Json;
 namespace CyveVo.iMedDocument.SupportLibrary.Communication

@@ -4,7 +4,7 @@ using System.Xml;
 using System.Web;
 
 using log4net;
-using CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
+using static CyveVo.iMedDocument.SupportLibrary.Communication.Enums;
 using CyveVo.iMedDocument.SupportLibrary.ToolkitWSProxy;
 using Newtonsoft.Json;
 using System.Windows.Forms;

@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using System.Windows.Forms;
 using CyveVo.iMedDocument.SupportLibrary.Communication;
-using CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequest;
+using static CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequest;
 
 namespace CyveVo.iMedDocument.SupportLibrary.UI
 {

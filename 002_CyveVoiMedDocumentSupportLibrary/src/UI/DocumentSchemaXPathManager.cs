@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.Collections.Generic;
-using CyveVo.iMedDocument.SupportLibrary.Logging;
 using CyveVo.iMedDocument.SupportLibrary.Communication;
 
 namespace CyveVo.iMedDocument.SupportLibrary.UI

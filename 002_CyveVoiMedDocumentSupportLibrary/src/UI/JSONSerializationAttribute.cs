@@ -24,7 +24,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 		/// The serializer checks IsNumericValue before IsBoolValue, so if both are set the value is
 		/// written as a number.
 		/// </summary>
-		public JSONSerializationAttribute(string pObjectName, string pParentObjectName, bool pIsBoolValue, bool pIsNumericValue, bool pIsArray)
+		public JSONSerializationAttribute(string pObjectName, string pParentObjectName = "", bool pIsBoolValue = false, bool pIsNumericValue = false, bool pIsArray = false)
 		{
 			_objectName = pObjectName;
 			_parentObjectName = pParentObjectName;

@@ -123,40 +123,6 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
         }
 
         /// <summary>
-        /// Only long names equal to the field name are kept, with anything from the first "|" on
-        /// removed. Every other long name is dropped, because the map is replaced rather than
-        /// edited. For example, with the name "Allergy|2", a long name "Allergy|2" becomes
-        /// "Allergy" and a long name "Allergies" disappears.
-        /// </summary>
-        private void CheckForEmptyLongDisplayName(ToolkitField field, string pFieldName)
-        {
-            Dictionary<int, string> longDisplayNames = field.LongDisplayNames;
-            Dictionary<int, string> newDisplayNames = new Dictionary<int, string>();
-            foreach (int localeId in longDisplayNames.Keys)
-            {
-                string longName = longDisplayNames[localeId];
-                if (longName.Equals(pFieldName))
-                {
-                    newDisplayNames.Add(localeId, RemoveFieldNameSuffix(pFieldName));
-                }
-            }
-            field.LongDisplayNames = newDisplayNames;
-        }
-
-        private string RemoveFieldNameSuffix(string pFieldName)
-        {
-            int locationOfSuffixStart = pFieldName.IndexOf("|");
-            if(locationOfSuffixStart != -1)
-            {
-                return pFieldName.Substring(0, locationOfSuffixStart);
-            }
-            else
-            {
-                return pFieldName;
-            }
-        }
-
-        /// <summary>
         /// Fills the shared field properties first, then reads the signature-specific keys from the
         /// same object.
         /// </summary>

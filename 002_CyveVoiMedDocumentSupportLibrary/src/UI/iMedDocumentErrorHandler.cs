@@ -1,6 +1,5 @@
 using System.Xml;
 using System.Windows.Forms;
-using CyveVo.iMedDocument.SupportLibrary.Logging;
 
 namespace CyveVo.iMedDocument.SupportLibrary.UI
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using CyveVo.iMedDocument.SupportLibrary.UI.Extensions;
 
 namespace CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using CyveVo.iMedDocument.SupportLibrary.Common;
+using Enumerations = CyveVo.iMedDocument.SupportLibrary.Common.Enumerations;
 using CyveVo.iMedDocument.SupportLibrary.UI;
 using Newtonsoft.Json;
 
