@@ -17,6 +17,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
       : base(pContainer, pSourceField, pTabIndex)
     {
       _log.Info("Initializing Windows Draw capture device on panel " + pContainer.Name);
+      _captureDeviceType = CaptureDeviceTypeEnum.Draw;
     }
 
     public override void StartCapture()
