@@ -137,6 +137,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         public XmlDocument GetStoredDocumentDOM(DocumentRequestEventArgs args)
         {
             _Log.DebugFormat("Starting GetDocumentDOM()");
+            _communicationManager.RequestBuilder.SetCurrentAction(Enums.RequestActionType.GetStoredDocument);
             ToolkitRequestActions.GetStoredDocumentRequest request = this._communicationManager.RequestBuilder.GetStoredDocumentRequest;
             request.CategoryId = args.CategoryId;
             request.SpecialtyId = args.SpecialtyId;
