@@ -55,9 +55,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <returns></returns>
         public override string GetStringResponse()
         {
-            // The parameterless overload URL-encodes the XML, so LoadXml here gets the encoded
-            // text unless a template is set.
-            string responseXml = _requestBuilder.GetToolkitRequest();
+            string responseXml = _requestBuilder.GetToolkitRequest(false);
 
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(responseXml);
@@ -92,9 +90,6 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <returns></returns>
         public override JavaScriptObject GetJsonResponse()
         {
-            // This changes the builder's output format for every later request too, not just this
-            // one.
-            _requestBuilder.OutputFormat = "json";
             string content = GetStringResponse();
 
             // The cast throws if the reply is not a JSON object.
