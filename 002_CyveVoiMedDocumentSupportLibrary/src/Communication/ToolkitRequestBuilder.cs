@@ -222,6 +222,11 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             toolkitRequest.Environment.ComputerName = _computerName;
             toolkitRequest.Environment.Domain = _domainName;
             toolkitRequest.Environment.LoggedInUser = _context.ResolvedUserName;
+            // The JSON form reads the user and patient from these, the XML form from the context
+            // parameters added below.
+            toolkitRequest.UserName = _context.ResolvedUserName;
+            toolkitRequest.PatientId = _context.PatientId;
+            toolkitRequest.PatientName = _context.PatientName;
 
             // The current action must be set first, or this line throws NullReferenceException.
             toolkitRequest.RequestActionType = _currentAction.ActionType;
