@@ -119,6 +119,8 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             // StreamReader picks the encoding from a byte-order mark and otherwise reads as UTF-8.
             StreamReader reader = new StreamReader(requestResponseStream);
             documentXml = reader.ReadToEnd();
+            // Closing the reader closes the response stream and releases the connection.
+            reader.Close();
 
             return documentXml;
         }
@@ -196,10 +198,9 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
                 // Tell the state object about our web request so it can Abort it if necessary.
                 state.Request = request;
 
-                // No state object is passed, so the success callback cannot tell which request
-                // finished; it also runs when the request failed, since EndGetResponse is never
-                // called.
-                IAsyncResult responseAsync = request.BeginGetResponse(new AsyncCallback(LogFireAndForgetRequestSuccess), null);
+                // The request is the state object, so the callback can end it and release its
+                // connection.
+                IAsyncResult responseAsync = request.BeginGetResponse(new AsyncCallback(LogFireAndForgetRequestSuccess), request);
                 // The wait is registered once; if the handle is not signalled within
                 // ASYNC_CALL_TIMEOUT (30000 ms) the callback runs with timedOut true.
                 ThreadPool.RegisterWaitForSingleObject(responseAsync.AsyncWaitHandle, new WaitOrTimerCallback(AsyncTimeoutCallback), state, ASYNC_CALL_TIMEOUT, true);
@@ -242,7 +243,16 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// </summary>
         private void LogFireAndForgetRequestSuccess(IAsyncResult result)
         {
-            _Log.Info("Request succeeded.");
+            try
+            {
+                // Closing the response releases the connection for later requests.
+                ((WebRequest)result.AsyncState).EndGetResponse(result).Close();
+                _Log.Info("Request succeeded.");
+            }
+            catch (WebException wex)
+            {
+                _Log.Warn("Request failed.", wex);
+            }
         }
 
         #endregion
