@@ -42,7 +42,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
                     {
                         // Delimiter-before mode writes one item per line, e.g. "- Bark\r\n-
                         // Woof\r\n".
-                        strMultiItems = strMultiItems + pDelimiterProps.MultiSelectDelimiter + " " + pListItem.GetValue(localeId).TrimStart() + Environment.NewLine;
+                        strMultiItems = strMultiItems + pDelimiterProps.MultiSelectDelimiter + " " + pListItem.GetValue(localeId).TrimStart() + "\r\n";
                     }
                     else
                     {
