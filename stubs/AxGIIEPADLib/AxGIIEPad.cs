@@ -2,7 +2,8 @@
 // devices call. The environment variable EPAD_PROVIDERS names the providers present, as
 // "<class id>,<description>,<device count>" entries separated by ';'; by default there are none.
 // While a connection is open, mouse input on this control is the pen's input: it raises PadData
-// with coordinates in the pad's data range, and fTouch false when the pen lifts.
+// with coordinates in the pad's data range, and fTouch false when the pen lifts. The control puts
+// itself in front and shows the ink as the pad's screen would.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -37,11 +38,13 @@ namespace AxGIIEPADLib
     private string[] _openProvider;
     private bool _connectionOpen;
     private bool _penDown;
+    private readonly List<List<Point>> _strokes = new List<List<Point>>();
 
     public event _DGIIEPadEvents_PadDataEventHandler PadData;
 
     public AxGIIEPad()
     {
+      BackColor = Color.White;
       string tSetting = Environment.GetEnvironmentVariable(PROVIDERS_SETTING);
       if (!string.IsNullOrEmpty(tSetting))
       {
@@ -62,7 +65,10 @@ namespace AxGIIEPADLib
 
     public void BeginInit() { }
 
-    public void EndInit() { }
+    public void EndInit()
+    {
+      BringToFront();
+    }
 
     public short GetNumProviders() { return (short)_providers.Count; }
 
@@ -129,6 +135,8 @@ namespace AxGIIEPADLib
     {
       _connectionOpen = false;
       _penDown = false;
+      _strokes.Clear();
+      Invalidate();
     }
 
     public int ConnGetDataRangeMinX() { return 0; }
@@ -143,6 +151,7 @@ namespace AxGIIEPADLib
     {
       base.OnMouseDown(e);
       _penDown = true;
+      _strokes.Add(new List<Point>());
       RaisePadData(e.Location, true);
     }
 
@@ -172,9 +181,23 @@ namespace AxGIIEPADLib
     {
       if (_connectionOpen && PadData != null)
       {
+        _strokes[_strokes.Count - 1].Add(pLocation);
+        Invalidate();
         int tAbsX = pLocation.X * DATA_RANGE_MAX_X / Math.Max(Width, 1);
         int tAbsY = pLocation.Y * DATA_RANGE_MAX_Y / Math.Max(Height, 1);
         PadData(this, new _DGIIEPadEvents_PadDataEvent(tAbsX, tAbsY, pTouch));
+      }
+    }
+
+    protected override void OnPaint(PaintEventArgs e)
+    {
+      base.OnPaint(e);
+      foreach (List<Point> tStroke in _strokes)
+      {
+        if (tStroke.Count > 1)
+        {
+          e.Graphics.DrawLines(Pens.Black, tStroke.ToArray());
+        }
       }
     }
   }
