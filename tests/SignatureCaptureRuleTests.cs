@@ -119,7 +119,7 @@ namespace CyveVo.Tests
             CaptureDeviceMetrics metrics = CaptureDeviceUtilities.DetermineCaptureDeviceType(_panel);
 
             Assert.Equal(CaptureDeviceTypeEnum.Topaz, metrics.CaptureDeviceType);
-            Assert.Empty(_panel.Controls.OfType<Control>().Where(c => c is AxGIIEPad || c is Topaz.SigPlusNET));
+            Assert.DoesNotContain(_panel.Controls.OfType<Control>(), c => c is AxGIIEPad || c is Topaz.SigPlusNET);
         }
     }
 }
