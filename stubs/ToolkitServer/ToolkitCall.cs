@@ -60,8 +60,7 @@ namespace ToolkitServer
 
         public bool GetBool(string pName)
         {
-            string value = Get(pName);
-            return value == "1" || value.Equals("true", StringComparison.OrdinalIgnoreCase);
+            return FieldJson.IsTrue(Get(pName));
         }
 
         /// <summary>
