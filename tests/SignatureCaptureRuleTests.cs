@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using AxGIIEPADLib;
@@ -78,19 +79,21 @@ namespace CyveVo.Tests
             CaptureDeviceMetrics metrics = CaptureDeviceUtilities.DetermineCaptureDeviceType(_panel);
 
             Assert.Equal(CaptureDeviceTypeEnum.ePad, metrics.CaptureDeviceType);
-            Assert.Equal(pHasLcd, CaptureDeviceUtilities.hasLCD);
+            Assert.Equal(pHasLcd, metrics.HasLcd);
         }
 
         [Fact]
         public void EPadWithoutDevicesOrRegistrationIsNotDetected()
         {
-            _devices.AttachEPad("{3C1A-01},ePad,0");
+            _devices.AttachEPad("{77AA-10},Empty pad,0");
             CaptureDeviceMetrics withoutDevices = CaptureDeviceUtilities.DetermineCaptureDeviceType(_panel);
+            bool probeLeft = _panel.Controls.OfType<AxGIIEPad>().Any();
             _devices.Dispose();
             Environment.SetEnvironmentVariable(AxGIIEPad.PROVIDERS_SETTING, "{3C1A-01},ePad,1");
             CaptureDeviceMetrics unregistered = CaptureDeviceUtilities.DetermineCaptureDeviceType(_panel);
 
             Assert.Equal(CaptureDeviceTypeEnum.Draw, withoutDevices.CaptureDeviceType);
+            Assert.False(probeLeft);
             Assert.Equal(CaptureDeviceTypeEnum.Draw, unregistered.CaptureDeviceType);
         }
 
@@ -108,6 +111,23 @@ namespace CyveVo.Tests
             Assert.Equal(pTablet.Split(',')[0], metrics.ModelNumber);
             Assert.Equal(pHasLcd, metrics.HasLcd);
             Assert.Equal(pIs4X3, metrics.Is4X3Device);
+        }
+
+        [Fact]
+        public void TopazSavesTheCapturedSignatureAfterEnd()
+        {
+            _devices.AttachTopaz("0,2000");
+            TopazCaptureDevice device = new TopazCaptureDevice(_panel, Field("1"), 0, CaptureDeviceUtilities.DetermineCaptureDeviceType(_panel), true);
+            string file = Path.GetTempFileName();
+
+            device.StartCapture();
+            MousePen.Line(device.TopazCapture, 40, 200, 30);
+            device.EndCapture();
+            device.SaveSignatureToFile(file);
+            bool saved = MousePen.HasInk(MousePen.Decode(File.ReadAllBytes(file)), 120, 30);
+            File.Delete(file);
+
+            Assert.True(saved);
         }
 
         [Fact]

@@ -168,11 +168,11 @@ namespace CyveVo.Tests
         public void MultiSelectValuesJoinTheSelectedItemsWithTheDelimiter()
         {
             List<ToolkitFieldListItem> items = new List<ToolkitFieldListItem> { Item(1, "Bleeding", true), Item(2, "Infection", false), Item(3, " Scarring", true) };
-            ListItemDelimiterProperties after = new ListItemDelimiterProperties(", ");
+            ListItemDelimiterProperties after = new ListItemDelimiterProperties(",");
             ListItemDelimiterProperties before = new ListItemDelimiterProperties("- ");
             ListItemDelimiterProperties lone = new ListItemDelimiterProperties("-");
 
-            Assert.Equal("Bleeding, Scarring", ToolkitFieldHelper.ConstructMultiSelectValue(1, items, after));
+            Assert.Equal("Bleeding,Scarring", ToolkitFieldHelper.ConstructMultiSelectValue(1, items, after));
             Assert.True(before.DelimiterBeforeValue);
             Assert.Equal("- Bleeding\r\n- Scarring", ToolkitFieldHelper.ConstructMultiSelectValue(1, items, before));
             Assert.False(lone.DelimiterBeforeValue);
@@ -257,6 +257,21 @@ namespace CyveVo.Tests
             Assert.Equal(5, fromFirstDocument.CategoryId);
             Assert.True(fromFirstDocument.IsIncompleteDocument);
             Assert.True(complete.IsCompleteDocument);
+        }
+
+        [Fact]
+        public void DocumentListItemComesBackFromItsDomKey()
+        {
+            XmlElement node = Xml("<document documentId='42' storedXmlDocumentId='1' documentType='1' possible='1' name='Wound Care' packageMapId='-1'/>").DocumentElement;
+            DocumentListItemMetadata item = new DocumentListItemMetadata(node, (int)AdapterViewItem.AdapterViewItemType.Saved, 21, 3, false, "2026/12/14 10:00:00");
+
+            DocumentListItemMetadata rebuilt = new DocumentListItemMetadata(item.DomKey, item.Name);
+
+            Assert.Equal(1, rebuilt.StoredDocumentId);
+            Assert.Equal(21, rebuilt.CategoryId);
+            Assert.Equal(3, rebuilt.SpecialtyId);
+            Assert.True(rebuilt.IsPossible);
+            Assert.True(rebuilt.IsStoredOrSavedDocument);
         }
     }
 }

@@ -315,8 +315,9 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
                 // Add the representation to the user control from which we came
                 _container.Controls.Add(this._signaturePad);
 
-                // Begin initializing the Picturebox once the Control is added
+                // Initialize the Picturebox once the Control is added
                 ((System.ComponentModel.ISupportInitialize)_signaturePad).BeginInit();
+                ((System.ComponentModel.ISupportInitialize)_signaturePad).EndInit();
             }
             catch (Exception ex)
             {

@@ -45,6 +45,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
                 {
                     _log.Info("Found ePad capture device.");
                     tCaptureDeviceMetrics.CaptureDeviceType = CaptureDeviceTypeEnum.ePad;
+                    tCaptureDeviceMetrics.HasLcd = hasLCD;
                 }
             }
             catch (Exception)
@@ -122,9 +123,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
                 bool tDone = false;
                 short tCounter;
 
-                // The loop runs while the counter is at most the provider count, so it tries one
-                // index beyond the count; a failure there is caught below as no device.
-                for (tCounter = 0; tCounter <= tNumberOfProviders && !tDone; tCounter++)
+                for (tCounter = 0; tCounter < tNumberOfProviders && !tDone; tCounter++)
                 {
                     //Get the Class ID
                     var tProviderStr = tEPAD.GetProviderClassID(tCounter);

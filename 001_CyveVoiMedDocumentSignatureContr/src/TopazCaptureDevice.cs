@@ -293,7 +293,8 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
       _log.Debug("Saving signature image to file: " + pFilePath);
       try
       {
-        Image _signatureImage = _capture.GetSigImage();
+        // Once capture has ended, the tablet is cleared and the picture box holds the signature.
+        Image _signatureImage = _inUse ? _capture.GetSigImage() : _signaturePad.Image;
         _signatureImage.Save(pFilePath);
       }
       catch (Exception ex)

@@ -86,9 +86,6 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             : base(pDocumentNode, pViewTypeId, pCategoryId, pSpecialtyId, pIsComboFavorite)
         {
             _documentId = XmlHelper.GetAttributeIntValue(pDocumentNode, "documentId", -1);
-            // The XML attribute is "storedXmlDocumentId", while the string constructor reads
-            // "storedDocumentId". A dom key written here and read back there leaves the stored id
-            // at -1.
             _storedDocumentId = XmlHelper.GetAttributeIntValue(pDocumentNode, "storedXmlDocumentId", -1);
             _documentType = XmlHelper.GetAttributeIntValue(pDocumentNode, "documentType", -1);
             _isPossible = GetPossibleStatus(pDocumentNode);
@@ -97,12 +94,10 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             // attributes, which fall back to -1.
             _name = pDocumentNode.Attributes["name"].Value;
 
-            // Starts from an empty key so each Put below appends to it. Key order follows the
-            // order of these calls.
-            _domKey = String.Empty;
-
+            // Each Put below appends to the key that the base constructor began. Key order follows
+            // the order of these calls.
             _itemAdh.Put(ref _domKey, "documentId", _documentId);
-            _itemAdh.Put(ref _domKey, "storedXmlDocumentId", _storedDocumentId);
+            _itemAdh.Put(ref _domKey, "storedDocumentId", _storedDocumentId);
             _itemAdh.Put(ref _domKey, "documentType", _documentType);
             _itemAdh.Put(ref _domKey, "possible", _isPossible);
             _itemAdh.Put(ref _domKey, "lastModified", pLastModified);

@@ -56,10 +56,9 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             //so we remove it before completing
             if (!(strMultiItems.Equals(string.Empty)))
             {
-                // Always drops the last two characters: the trailing "\r\n" in delimiter-before
-                // mode, or a two-character delimiter in the other mode. A delimiter of any other
-                // length leaves extra characters or cuts into the last value.
-                strMultiItems = strMultiItems.Remove(strMultiItems.Length - 2, 2);
+                // The trailing "\r\n" in delimiter-before mode, else the trailing delimiter.
+                int trailingLength = pDelimiterProps.DelimiterBeforeValue ? 2 : pDelimiterProps.MultiSelectDelimiter.Length;
+                strMultiItems = strMultiItems.Remove(strMultiItems.Length - trailingLength, trailingLength);
             }
 
             return strMultiItems;
