@@ -3,11 +3,12 @@
 // "<class id>,<description>,<device count>" entries separated by ';'; by default there are none.
 // While a connection is open, mouse input on this control is the pen's input: it raises PadData
 // with coordinates in the pad's data range, and fTouch false when the pen lifts. The control puts
-// itself in front and shows the ink as the pad's screen would.
+// itself in front, over the signature box, and shows the ink as the pad's screen would.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace AxGIIEPADLib
@@ -65,8 +66,17 @@ namespace AxGIIEPADLib
 
     public void BeginInit() { }
 
+    /// <summary>
+    /// Lies over the client area of the container's signature box, so the pen lands where its ink
+    /// shows.
+    /// </summary>
     public void EndInit()
     {
+      PictureBox tBox = Parent == null ? null : Parent.Controls.OfType<PictureBox>().FirstOrDefault();
+      if (tBox != null)
+      {
+        Location = new Point(tBox.Left + (tBox.Width - tBox.ClientSize.Width) / 2, tBox.Top + (tBox.Height - tBox.ClientSize.Height) / 2);
+      }
       BringToFront();
     }
 

@@ -158,6 +158,9 @@ namespace ToolkitServer
                     case GET_STORED_DOCUMENT: return GetStoredDocument(pCall);
                     case UPLOAD_OFFLINE_REQUEST: return UploadOffline(pCall);
                     case AUDIT:
+                        Console.WriteLine("Audit {0}: field {1}, signer \"{2}\", user {3}", pCall.Get("auditActionType"), pCall.Get("fieldId"), pCall.Get("signerName"), pCall.UserName);
+                        _records.Add(pCall);
+                        return Success(pCall, "Recorded.");
                     case SEND_ERROR_INFO:
                     case SAVE_DOCUMENT_CUSTOMIZATIONS:
                         _records.Add(pCall);
@@ -211,7 +214,11 @@ namespace ToolkitServer
             }
             if (pCall.OutputFormat == "PDF")
             {
-                return Pdf(stored.Name, pCall);
+                return Pdf(stored.Name, pCall, stored);
+            }
+            if (pCall.GetBool("isUpdateDocumentRequest"))
+            {
+                return Reply.Text(stored.Xml, "text/xml; charset=utf-8");
             }
             return StoredDocumentReply(stored);
         }
@@ -220,10 +227,15 @@ namespace ToolkitServer
         {
             XmlDocument document;
             StoredDocument stored;
-            if (_stored.TryGetValue(pCall.GetInt("storedDocumentId", -1), out stored))
+            int storedId = pCall.GetInt("storedDocumentId", -1);
+            if (_stored.TryGetValue(storedId, out stored))
             {
                 document = new XmlDocument();
                 document.LoadXml(stored.Xml);
+            }
+            else if (storedId > -1)
+            {
+                return Error("GetDocument", "DocumentNotFound", "There is no stored document " + storedId + ".");
             }
             else
             {
@@ -238,7 +250,7 @@ namespace ToolkitServer
             switch (pCall.OutputFormat)
             {
                 case "PDF":
-                    return Pdf(DocumentName(document), pCall);
+                    return Pdf(DocumentName(document), pCall, stored);
                 case "JSON":
                     JArray locales = new JArray();
                     foreach (XmlElement locale in document.SelectNodes("//locales/locale"))
@@ -347,15 +359,22 @@ namespace ToolkitServer
 
         /// <summary>
         /// A stand-in for rendering: a one-page PDF listing the document's name and the field
-        /// values the request carried in jsonFieldData.
+        /// values the request carried in jsonFieldData, else those of the stored document.
         /// </summary>
-        private static Reply Pdf(string pName, ToolkitCall pCall)
+        private static Reply Pdf(string pName, ToolkitCall pCall, StoredDocument pStored)
         {
             List<string> lines = new List<string> { pName };
             string fieldData = pCall.Get("jsonFieldData");
-            if (fieldData.Length > 0)
+            JArray fields = fieldData.Length > 0 ? JArray.Parse(fieldData) : null;
+            if (fields == null && pStored != null)
             {
-                foreach (JObject field in JArray.Parse(fieldData))
+                XmlDocument document = new XmlDocument();
+                document.LoadXml(pStored.Xml);
+                fields = new JArray(document.SelectNodes("//fields/field").Cast<XmlElement>().Select(FieldJson.Convert));
+            }
+            if (fields != null)
+            {
+                foreach (JObject field in fields)
                 {
                     IEnumerable<string> values = ((JArray)field["values"] ?? new JArray()).Select(v => (string)v["text"]).Where(v => !string.IsNullOrEmpty(v));
                     lines.Add(field["name"] + ": " + string.Join(" / ", values));
@@ -403,7 +422,7 @@ namespace ToolkitServer
             {
                 UserFavorites favorites = FavoritesOf(pCall.UserName);
                 list.Add(Node("FAV", string.Empty, "Favorites", FAVORITES_VIEW, -99, -99, false, 0));
-                foreach (int categoryId in favorites.Categories)
+                foreach (int categoryId in favorites.Categories.Union(favorites.Documents.Select(d => TemplateCategoryId(Template(d)))))
                 {
                     list.Add(Node("FAVC" + categoryId, "FAV", Category(categoryId).GetAttribute("name"), FAVORITES_VIEW,
                         SpecialtyIdOf(categoryId), categoryId, true, FavoriteDocuments(favorites, categoryId).Count()));
