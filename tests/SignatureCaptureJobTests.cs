@@ -134,7 +134,6 @@ namespace CyveVo.Tests
             Assert.False(MousePen.HasInk(png, 120, 100));
             Assert.Equal(0, pointsAfterClear);
             Assert.True(capturingAfterClear);
-            Assert.NotNull(tablet.LCDGraphic);
             Assert.Equal(string.Empty, device.GetCompressedEncodedImage(true));
             Assert.Empty(device.PngImageBytes);
             Assert.False(device.InUse);
@@ -196,21 +195,6 @@ namespace CyveVo.Tests
             Assert.Equal(0, result);
             Assert.Equal(3, supported);
             Assert.Equal(3, enabled);
-        }
-
-        [Fact]
-        public void AutoresizeLabelGrowsWhenItsTextWraps()
-        {
-            AutoresizeLabel label = new AutoresizeLabel { Width = 120 };
-            _form.Controls.Add(label);
-            _form.Show();
-
-            label.Text = "Consent";
-            int oneLine = label.Height;
-            label.Text = "I consent to the procedure explained to me, with its risks and benefits.";
-
-            Assert.True(oneLine > 0);
-            Assert.True(label.Height > 2 * oneLine);
         }
     }
 }

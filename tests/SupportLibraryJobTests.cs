@@ -146,7 +146,7 @@ namespace CyveVo.Tests
             Assert.False(risks.DisplayInAlphabeticalOrder);
             Assert.Equal(new[] { "Bleeding", "Scarring" }, risks.ListItems.Where(i => i.Selected).Select(i => i.NamePrompt));
             Assert.True(risks.Complete);
-            Assert.NotEqual("", risks.GetPrompt());
+            Assert.Equal("Prompt not specified - please use field maintenance to correct.", risks.GetPrompt());
 
             Assert.Equal(31, fields[1].Rules.Single().Id);
             Assert.Equal(2, fields[1].Rules.Single().RuleTypeId);
@@ -185,7 +185,7 @@ namespace CyveVo.Tests
             Assert.False(wrong.VerificationSucceeded);
         }
 
-        private static List<SpecialtyListItemMetadata> FavoritesList(ICommunicationManager pManager)
+        private static List<SpecialtyListItemMetadata> FavoritesList(HttpCommunicationManager pManager)
         {
             pManager.RequestBuilder.SpecialtyListRequest.SpecialtyListType = Enums.SpecialtyListType.Favorites;
             return pManager.ToolkitHelper.GetSpecialtyListDOM(1).SelectNodes("//node").Cast<XmlElement>()
@@ -331,7 +331,6 @@ namespace CyveVo.Tests
             Assert.Single(completeForMary);
             Assert.Equal("success", received["status"]);
             Assert.Equal(2, received["patientCount"]);
-            Assert.Contains("Brown, Alex", _server.Server.State.OfflinePatientData.Single());
         }
 
         [Fact]

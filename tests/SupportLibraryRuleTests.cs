@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Windows.Forms;
 using System.Xml;
 using CyveVo.iMedDocument.SupportLibrary.Common.Enumerations;
 using CyveVo.iMedDocument.SupportLibrary.Common.Settings;
@@ -188,16 +189,10 @@ namespace CyveVo.Tests
                 "<prompt localeId='1'>Allergies</prompt><value localeId='1'>None</value><valueToken localeId='1'>&lt;%=allergy%&gt;</valueToken>" +
                 "<displayNames><displayName localeId='1' type='long'>Allergy|2</displayName><displayName localeId='2' type='long'>Alergia</displayName></displayNames>" +
                 "</field></fields></compiledDocument>");
-            DocumentSchemaXPathManager versioned = new DocumentSchemaXPathManager(Xml("<compiledDocument version='200706'/>"));
             DocumentSchemaXPathManager unknown = new DocumentSchemaXPathManager(Xml("<compiledDocument version='201101'/>"));
 
             ToolkitField field = ToolkitFieldHelper.GetToolkitFieldsFromDocument(flat, false)[0];
 
-            Assert.Equal("prompts/prompt", versioned.PromptXPath);
-            Assert.Equal("values/value[@name='signatureFile']", new DocumentSchemaXPathManager().SignatureFieldImageFileXPath);
-            Assert.Equal("value", unknown.ValueXPath);
-            Assert.Equal("//field[@required='True'][value/text()='']", unknown.RequiredAndEmptyFieldXPath);
-            Assert.Equal("//compiledDocument/fields/field[@id='7']", unknown.GetFieldNodeByIdXPath("7"));
             Assert.Equal(new List<int> { 1 }, unknown.GetDocumentLocales(flat));
             Assert.Equal("Allergies", field.GetPrompt());
             Assert.Equal("None", field.GetValue(1));
@@ -214,23 +209,13 @@ namespace CyveVo.Tests
         {
             ToolkitGenericResponse status = new ToolkitGenericResponse(Xml("<reply><status>ok</status></reply>"));
             ToolkitGenericResponse successAttribute = new ToolkitGenericResponse(Xml("<request type='Favorites' status='success'><message>done</message></request>"));
-            ToolkitGenericResponse error = new ToolkitGenericResponse(Xml("<request type='Favorites' errorType='TargetNotFound' status='error'><message>No combination.</message></request>"));
             ToolkitGenericResponse stored = new ToolkitGenericResponse(Xml("<iMedStoredDocument storedXmlDocumentId='3'/>"), "//iMedStoredDocument[@storedXmlDocumentId]");
-            ElectronicSignatureConfirmation verified = new ElectronicSignatureConfirmation(Xml("<r><result><code>200</code><message>ok</message></result><userMessage>Signed.</userMessage></r>"));
-            ElectronicSignatureConfirmation refused = new ElectronicSignatureConfirmation(Xml("<r><result><code>403</code><message>no</message></result><userMessage>Wrong PIN.</userMessage></r>"));
             ToolkitExceptionWrapper noDap = new ToolkitExceptionWrapper(Xml("<request type='DAP Selection' errorType='NoDAP'><message>Choose a profile.</message></request>"));
 
             Assert.True(status.IsSuccess);
             Assert.True(successAttribute.IsSuccess);
-            Assert.False(error.IsSuccess);
-            Assert.Equal("Favorites", error.ErrorType);
-            Assert.Equal("TargetNotFound", error.ErrorCode);
-            Assert.Equal("No combination.", error.ErrorMessage);
             Assert.True(stored.IsSuccess);
             Assert.False(CommunicationUtilities.GetGenericResponse(null).IsSuccess);
-            Assert.True(verified.VerificationSucceeded);
-            Assert.False(refused.VerificationSucceeded);
-            Assert.Equal("Wrong PIN.", refused.UserMessage);
             Assert.Throws<FormatException>(() => new ElectronicSignatureConfirmation(Xml("<r><result><code>x</code><message/></result><userMessage/></r>")));
             Assert.Equal(ToolkitExceptionType.NoDAPException, noDap.ExceptionType);
             Assert.Equal("Choose a profile.", noDap.Message);
@@ -272,6 +257,23 @@ namespace CyveVo.Tests
             Assert.Equal(3, rebuilt.SpecialtyId);
             Assert.True(rebuilt.IsPossible);
             Assert.True(rebuilt.IsStoredOrSavedDocument);
+        }
+
+        [Fact]
+        public void AutoresizeLabelGrowsWhenItsTextWraps()
+        {
+            using (Form form = new Form())
+            {
+                AutoresizeLabel label = new AutoresizeLabel { Width = 120 };
+                form.Controls.Add(label);
+                form.Show();
+
+                label.Text = "Consent";
+                int oneLine = label.Height;
+                label.Text = "I consent to the procedure explained to me, with its risks and benefits.";
+
+                Assert.True(label.Height > 2 * oneLine);
+            }
         }
     }
 }

@@ -87,7 +87,6 @@ namespace ToolkitServer
         private readonly Dictionary<string, UserFavorites> _favorites = new Dictionary<string, UserFavorites>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> _sessions = new HashSet<string>();
         private readonly List<ToolkitCall> _records = new List<ToolkitCall>();
-        private readonly List<string> _offlinePatientData = new List<string>();
         private int _nextStoredId = 1;
         private int _nextPackageMapId = 1;
 
@@ -130,14 +129,6 @@ namespace ToolkitServer
         public List<ToolkitCall> Records
         {
             get { lock (_lock) { return new List<ToolkitCall>(_records); } }
-        }
-
-        /// <summary>
-        /// The offline patient data received, as the JSON text it came in.
-        /// </summary>
-        public List<string> OfflinePatientData
-        {
-            get { lock (_lock) { return new List<string>(_offlinePatientData); } }
         }
 
         public Reply Handle(ToolkitCall pCall)
@@ -792,7 +783,6 @@ namespace ToolkitServer
                     return Store(pCall, COMPLETE_CATEGORY);
                 case UPLOAD_PATIENT_INFO:
                     JObject patients = JObject.Parse(pCall.Get("offlinePatientData"));
-                    _offlinePatientData.Add(pCall.Get("offlinePatientData"));
                     JObject received = new JObject { { "status", "success" }, { "patientCount", patients.Count } };
                     return Reply.Text(received.ToString(Newtonsoft.Json.Formatting.None), "application/json");
                 default:

@@ -17,7 +17,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// </summary>
         public enum RequestType
         {
-            Other
+            Other                                       = 0
         }
 
         /// <summary>
@@ -25,8 +25,8 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// </summary>
         public enum OtherSubType
         {
-            ClearSignature,
-            CompleteSignature
+            ClearSignature                              = 0,
+            CompleteSignature                           = 1
         }
 
         public enum ProxyServerType

@@ -239,7 +239,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         }
 
         /// <summary>
-        /// log the result of a successful Fire&Forget request.
+        /// Ends a Fire&Forget request, closes its response and logs whether it succeeded.
         /// </summary>
         private void LogFireAndForgetRequestSuccess(IAsyncResult result)
         {

@@ -17,7 +17,6 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         void FireAndForget(AsyncRequestState state);
 
         ToolkitRequestBuilder RequestBuilder { get; }
-        Context Context { get; set; }
-        IToolkitHelper ToolkitHelper { get; set; }
+        Context Context { get; }
     }
 }

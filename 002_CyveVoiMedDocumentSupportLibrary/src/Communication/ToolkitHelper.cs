@@ -424,6 +424,8 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <returns></returns>
         public Stream GetDocumentPDF(DocumentRequestEventArgs pArgs, List<ToolkitField> pFields)
         {
+            _Log.Debug("Starting GetDocumentPDF() with fields");
+
             var serializer = new JsonFieldSerialization();
             var fieldArray = new JavaScriptArray();
             foreach (ToolkitField field in pFields)
@@ -431,7 +433,10 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
                 fieldArray.Add(serializer.SerializeField(field));
             }
 
-            return GetDocumentPDF(pArgs, JavaScriptConvert.SerializeObject(fieldArray), pArgs.IsUpdateDocumentRequest);
+            Stream mStream = GetDocumentPDF(pArgs, JavaScriptConvert.SerializeObject(fieldArray), pArgs.IsUpdateDocumentRequest);
+
+            _Log.Debug("GetDocumentPDF with fields completed successfully.");
+            return mStream;
         }
 
 
