@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -131,6 +132,8 @@ namespace CyveVo.Tests
 
             List<ToolkitField> fields = ToolkitFieldHelper.GetToolkitFieldsFromDocument(document, false);
             List<ToolkitField> printFields = ToolkitFieldHelper.GetToolkitFieldsFromDocument(document, true);
+            DocumentSchemaXPathManager schema = new DocumentSchemaXPathManager(document);
+            List<ToolkitField> printWithValues = ToolkitFieldHelper.GetToolkitFieldList(document.SelectNodes(schema.FieldNodeXPath), schema, true, new { PatientName = "Mary Doe" });
 
             ToolkitField name = fields[0];
             Assert.Equal(new[] { "1201", "1202", "1203", "1204" }, fields.Select(f => f.Id));
@@ -152,15 +155,20 @@ namespace CyveVo.Tests
             Assert.Equal(2, fields[1].Rules.Single().RuleTypeId);
             Assert.IsType<SignatureField>(fields[3]);
             Assert.Null(printFields[3]);
+            Assert.Equal("Mary Doe", printWithValues[0].GetValue(1));
+            Assert.Null(printWithValues[3]);
         }
 
         [Fact]
         public void ProviderSearchFindsProvidersByName()
         {
-            IToolkitHelper toolkit = _server.HttpManager().ToolkitHelper;
+            HttpCommunicationManager manager = _server.HttpManager();
+            IToolkitHelper toolkit = manager.ToolkitHelper;
 
             List<IProviderItem> smiths = toolkit.GetMatchingProviders("smith");
             List<IProviderItem> nobody = toolkit.GetMatchingProviders("nobody");
+            manager.RequestBuilder.ClearLocales();
+            List<IProviderItem> withoutLocale = toolkit.GetMatchingProviders("garcia");
 
             Assert.Equal(new[] { "Smith, John MD", "Smithson, Anna RN" }, smiths.Select(p => p.DisplayName));
             Assert.Equal("P100", smiths[0].Id);
@@ -170,6 +178,7 @@ namespace CyveVo.Tests
             Assert.Equal("", smiths[1].MetadataString);
             Assert.Equal("EXT-100", smiths[0].ExternalId);
             Assert.Empty(nobody);
+            Assert.Single(withoutLocale);
         }
 
         [Fact]
@@ -269,10 +278,14 @@ namespace CyveVo.Tests
         {
             HttpCommunicationManager manager = _server.HttpManager();
             manager.Context.OutputFormat = "json";
+            List<ToolkitRequest.IDocumentInfo> documents = new List<ToolkitRequest.IDocumentInfo> { new ToolkitRequest.DocumentInfo(12, false, 1, "", "General Consent", 5) };
 
+            bool created = manager.ToolkitHelper.CreateCombinationFavorite(3, 5, "Risks & Benefits", documents).IsSuccess;
             List<SpecialtyListItemMetadata> favorites = FavoritesList(manager);
 
+            Assert.True(created);
             Assert.Contains(favorites, f => f.Name == "Cardiac Workup" && f.IsCombinationFavorite);
+            Assert.Contains(favorites, f => f.Name == "Risks & Benefits");
         }
 
         private static DocumentInstanceInfo ConsentInstance()
@@ -299,14 +312,18 @@ namespace CyveVo.Tests
         public void SignatureAuditsReachTheServer()
         {
             IToolkitHelper toolkit = _server.HttpManager().ToolkitHelper;
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 
             toolkit.AuditSignatureCleared("1204", DateTime.Now, ConsentInstance());
-            toolkit.AuditSignatureCompleted("1204", "Jane Doe", DateTime.Now, ConsentInstance());
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            toolkit.AuditSignatureCompleted("1204", "Jane Doe", new DateTime(2026, 12, 14, 10, 5, 0), ConsentInstance());
+            Thread.CurrentThread.CurrentCulture = culture;
             List<ToolkitServer.ToolkitCall> audits = WaitForAudits(2);
             List<IProviderItem> providersAfter = toolkit.GetMatchingProviders("garcia");
 
             Assert.Equal(new[] { "328", "327" }, audits.Select(a => a.Get("auditActionType")).OrderByDescending(t => t));
             Assert.Equal("Jane Doe", audits.Single(a => a.Get("auditActionType") == "327").Get("signerName"));
+            Assert.Equal("12/14/2026 10:05:00", audits.Single(a => a.Get("auditActionType") == "327").Get("actionTimestamp"));
             Assert.All(audits, a => Assert.Equal("1204", a.Get("fieldId")));
             Assert.Contains("General Consent", audits[0].Get("referencesJson"));
             Assert.Single(providersAfter);

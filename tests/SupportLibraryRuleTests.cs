@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Drawing;
+using System.Net;
+using System.Net.Security;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using CyveVo.iMedDocument.SupportLibrary.Common.Enumerations;
@@ -35,12 +39,14 @@ namespace CyveVo.Tests
             Assert.Equal(-99, adh.GetInt("packageMapId", -99));
             Assert.True(adh.GetBool("isComboFavorite", false));
             Assert.False(adh.GetBool("possible", true));
-            Assert.False(adh.GetBool("missing", true));
+            Assert.True(adh.GetBool("missing", true));
+            Assert.True(adh.GetBool("empty", true));
             Assert.Equal("a", adh.Get("name"));
             Assert.Null(adh.Get("empty"));
             Assert.Equal("empty", Assert.Throws<InvalidParameterException>(() => adh.GetInt("empty")).InvalidParameterName);
             Assert.Equal("^documentId=12^possible=1", key);
             Assert.Equal("documentId=12^possible=1", new Adh(key).ToString());
+            Assert.Equal("a:1|b:2", new Adh("a:1|b:2", '|', ":").ToString());
         }
 
         [Fact]
@@ -251,16 +257,22 @@ namespace CyveVo.Tests
             DocumentListItemMetadata item = new DocumentListItemMetadata(node, (int)AdapterViewItem.AdapterViewItemType.Saved, 21, 3, false, "2026/12/14 10:00:00");
 
             DocumentListItemMetadata rebuilt = new DocumentListItemMetadata(item.DomKey, item.Name);
+            BaseListItemMetadata fromKey = new BaseListItemMetadata(item.DomKey, item.ViewTypeId, false);
+            DocumentListItemMetadata clone = item.Clone();
 
             Assert.Equal(1, rebuilt.StoredDocumentId);
             Assert.Equal(21, rebuilt.CategoryId);
             Assert.Equal(3, rebuilt.SpecialtyId);
             Assert.True(rebuilt.IsPossible);
             Assert.True(rebuilt.IsStoredOrSavedDocument);
+            Assert.Equal(item.DomKey, fromKey.DomKey);
+            Assert.Equal(3, new BaseListItemMetadata(fromKey.DomKey, item.ViewTypeId, false).SpecialtyId);
+            Assert.True(clone.IsPossible);
+            Assert.Equal("Possible", clone.PossibleStatusString);
         }
 
         [Fact]
-        public void AutoresizeLabelGrowsWhenItsTextWraps()
+        public void AutoresizeLabelGrowsWhenItsTextWrapsAtTheWidthMeasured()
         {
             using (Form form = new Form())
             {
@@ -271,9 +283,46 @@ namespace CyveVo.Tests
                 label.Text = "Consent";
                 int oneLine = label.Height;
                 label.Text = "I consent to the procedure explained to me, with its risks and benefits.";
+                ControlSize narrow = new ControlSize(label.Text, label.Font, label, 60);
+                ControlSize empty = new ControlSize(null, label.Font, label, 120);
 
                 Assert.True(label.Height > 2 * oneLine);
+                Assert.True(narrow.CalculatedHeight > label.Height);
+                Assert.Equal(empty.SingleLineHeight, empty.CalculatedHeight);
             }
+        }
+
+        [Fact]
+        public void DisplayFormatKeepsItsBackColourAndPositioningWhenCopied()
+        {
+            DisplayFormat format = new DisplayFormat(SystemDefaults.Fonts.Text, 200, 10, DisplayFormat.Alignment.Left, 20, 5, Color.Red, Color.Blue)
+            {
+                UseRelativePositioning = true,
+                RelativeXOffset = 7,
+                RelativeYOffset = 9,
+                OverrideParentPosition = true
+            };
+
+            DisplayFormat copy = new DisplayFormat(format);
+
+            Assert.Equal(Color.Red, format.BackColor);
+            Assert.Equal(Color.Red, copy.BackColor);
+            Assert.True(copy.UseRelativePositioning);
+            Assert.Equal(7, copy.RelativeXOffset);
+            Assert.Equal(9, copy.RelativeYOffset);
+            Assert.True(copy.OverrideParentPosition);
+        }
+
+        [Fact]
+        public void HttpTransportAcceptsSoundCertificatesAndOutlivesAnUnansweredRequest()
+        {
+            MethodInfo timeout = typeof(HttpCommunicationManager).GetMethod("AsyncTimeoutCallback", BindingFlags.NonPublic | BindingFlags.Static);
+            AsyncRequestState state = new AsyncRequestState { Request = WebRequest.Create("http://localhost/"), RequestMessage = "audit" };
+
+            timeout.Invoke(null, new object[] { state, true });
+
+            Assert.True(BaseWebCommunicationManager.ValidateServerCertificate(null, null, null, SslPolicyErrors.None));
+            Assert.False(BaseWebCommunicationManager.ValidateServerCertificate(null, null, null, SslPolicyErrors.RemoteCertificateChainErrors));
         }
     }
 }

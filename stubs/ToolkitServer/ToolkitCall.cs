@@ -65,7 +65,7 @@ namespace ToolkitServer
 
         /// <summary>
         /// A form body or query: "toolkitRequest=" and the URL-encoded XML, or the name=value
-        /// pairs of the JSON form, whose values are not encoded.
+        /// pairs of the JSON form, whose values are URL-encoded.
         /// </summary>
         public static ToolkitCall FromForm(string pForm)
         {
@@ -82,7 +82,7 @@ namespace ToolkitServer
                 int separator = pair.IndexOf('=');
                 if (separator > 0)
                 {
-                    call.Parameters[pair.Substring(0, separator)] = pair.Substring(separator + 1);
+                    call.Parameters[pair.Substring(0, separator)] = HttpUtility.UrlDecode(pair.Substring(separator + 1));
                 }
             }
             int locale;

@@ -58,12 +58,16 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
     }
 
     /// <summary>
-    /// Any error other than a name mismatch rejects the certificate; on a name mismatch the user
-    /// decides with a Yes/No dialog.
+    /// A certificate without errors is accepted. Any error other than a name mismatch rejects the
+    /// certificate; on a name mismatch the user decides with a Yes/No dialog.
     /// </summary>
     public static bool ValidateServerCertificate(object sender,
       X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
     {
+      if (sslPolicyErrors == SslPolicyErrors.None)
+      {
+        return true;
+      }
       _log.InfoFormat("There was a certificate error of type: {0}", sslPolicyErrors.ToString());
       // This compares for equality, so a name mismatch that comes together with a chain error is
       // still rejected without asking.
@@ -93,6 +97,8 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
       RegistryKey proxyKey = Registry.CurrentUser.OpenSubKey(PROXY_SETTINGS_KEY_PATH);
       // A missing ProxyEnable value converts to false, which leaves the proxy type at None.
       _proxyEnabled = Convert.ToBoolean(proxyKey.GetValue(PROXY_ENABLED_KEY_NAME));
+      proxySettingsKey.Close();
+      proxyKey.Close();
 
       if (_proxyEnabled)
         ParseProxy(proxyServerValue);

@@ -231,10 +231,9 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
 
                 // ASYNC_CALL_TIMEOUT / 1000 gives the limit in whole seconds, 30 for 30000 ms.
                 string message = string.Format("Request for server with message: {0} failed - server failed to respond within the {1} second limit.", reqState.RequestMessage, ASYNC_CALL_TIMEOUT / 1000);
+                // This runs on a thread-pool thread, where a thrown exception would end the process,
+                // so the failure is only logged.
                 _Log.Warn(message);
-                // This runs on a thread-pool thread, so the exception does not reach the code that
-                // called FireAndForget.
-                throw new Exception(message);
             }
         }
 

@@ -4,9 +4,8 @@ using System.Text;
 namespace CyveVo.iMedDocument.SupportLibrary.Communication
 {
     /// <summary>
-    /// Builds a query string of the form name=value&amp;name=value. Values are appended as they
-    /// are, without URL encoding, so a value containing '&amp;' or '=' changes how the string
-    /// splits.
+    /// Builds a query string of the form name=value&amp;name=value. Values are URL-encoded, so a
+    /// value containing '&amp;' or '=' stays one value.
     /// </summary>
     public class JsonToolkitRequestSerializer
     {
@@ -59,7 +58,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
 
         private void AddParameterToRequest(StringBuilder pRequestBuilder, string pParameterName, string pParameterValue)
         {
-            pRequestBuilder.Append(pParameterName + "=" + pParameterValue + "&");
+            pRequestBuilder.Append(pParameterName + "=" + System.Web.HttpUtility.UrlEncode(pParameterValue) + "&");
         }
 
         /// <summary>

@@ -239,8 +239,9 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             // Action specific parameters:
             _currentAction.AddRequestDetails(toolkitRequest);
 
-            // The request locale:
-            toolkitRequest.RequestLocale = Convert.ToString(_localeList[0]);
+            // The request locale; with none added it stays empty.
+            if (_localeList.Count > 0)
+                toolkitRequest.RequestLocale = Convert.ToString(_localeList[0]);
 
             // Add document references to the toolkitRequest.
             if (_currentAction.DocumentCount > 0)

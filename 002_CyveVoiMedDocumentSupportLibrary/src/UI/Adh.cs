@@ -92,13 +92,8 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 			var result = false;
 			var pValue = Get(name);
 
-			// A missing value is set to "false" before the empty check below, so that check never
-			// passes and pDefaultValue is never returned. Missing keys give false.
-			if (string.IsNullOrEmpty(pValue))
-			{
-				pValue = "false";
-			}
-			else
+			// A missing or empty value stays empty, so the check below returns pDefaultValue.
+			if (!string.IsNullOrEmpty(pValue))
 			{
 				//Accepts 0 or 1 as value from ADH
 				if (pValue.Equals("0"))
@@ -188,9 +183,9 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 			var adh = new StringBuilder();
 			foreach (var name in _col.AllKeys)
 			{
-				// Always writes "=" and "^" here, whatever separator and split character this
-				// instance was built with.
-				adh.AppendFormat("{0}={1}^", name, _col[name]);
+				// Writes this instance's separator and split character, so the text parses again
+				// with the same settings.
+				adh.AppendFormat("{0}{1}{2}{3}", name, _nvpSeparator, _col[name], _splitChar);
 
 			}
 

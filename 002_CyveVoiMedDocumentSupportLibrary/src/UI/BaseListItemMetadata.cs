@@ -231,7 +231,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             }
             if (!_domKey.Contains("specialtyId"))
             {
-                _itemAdh.Put(ref _domKey, "specialtyid", _specialtyId);
+                _itemAdh.Put(ref _domKey, "specialtyId", _specialtyId);
             }
             if (!_domKey.Contains("packageMapId"))
             {

@@ -41,10 +41,11 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
                 // Empty text is measured as "A" so the result still gives one line of height.
                 String textString = String.IsNullOrEmpty(pText) ? "A" : pText;
                 Graphics graphics = pControl.CreateGraphics();
-                // Wraps at the control's client width, not at pWidth; pWidth only decides whether
-                // measuring happens at all.
-                SizeF size = graphics.MeasureString(textString, pFont, pControl.ClientSize.Width);
-                SizeF singleHeight = graphics.MeasureString("A", pFont, pControl.ClientSize.Width);
+                // Wraps at pWidth, which the overload without a width takes from the control's
+                // client width.
+                SizeF size = graphics.MeasureString(textString, pFont, pWidth);
+                SizeF singleHeight = graphics.MeasureString("A", pFont, pWidth);
+                graphics.Dispose();
                 _singleLineHeight = singleHeight.Height;
 
                 _width = size.Width;
@@ -53,7 +54,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
                 // Line count is total height over one line's height, rounded up; for example 47.2
                 // / 15.6 gives 3.03, which becomes 4 lines.
                 float tempLineNumber = Convert.ToSingle(Math.Ceiling(_height / _singleLineHeight));
-                int newlineCount = GetNewlineCount(pText);
+                int newlineCount = GetNewlineCount(textString);
                 int totalLines = Convert.ToInt32(Math.Ceiling(tempLineNumber));
                 _numberOfLines = totalLines;
             }

@@ -62,17 +62,15 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 		    _left = pLeft;
 		    _alignment = pAlignment;
 		    
-		    // The back colour argument is never stored, so BackColor keeps its Gray default.
 		    _height = pHeight;
 		    _top = pTop;
 
+		    _backColor = pBackColor;
 		    _foreColor = pForeColor;
 		}
 
 		public DisplayFormat(DisplayFormat pDisplayFormat)
 		{
-		    // The copy constructor does not copy UseRelativePositioning, the relative offsets or
-		    // OverrideParentPosition; those fall back to their defaults.
 		    _font = (Font) pDisplayFormat.TextFont.Clone();
 		    _width = pDisplayFormat.Width;
 		    _left = pDisplayFormat.Left;
@@ -82,6 +80,10 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 		    _backColor = pDisplayFormat.BackColor;
 		    _foreColor = pDisplayFormat.ForeColor;
 		    _layoutLeft = pDisplayFormat.LayoutLeft;
+		    _useRelativePositioning = pDisplayFormat.UseRelativePositioning;
+		    _relativeXOffset = pDisplayFormat.RelativeXOffset;
+		    _relativeYOffset = pDisplayFormat.RelativeYOffset;
+		    _overrideParentPosition = pDisplayFormat.OverrideParentPosition;
 		}
 
 		public enum Alignment

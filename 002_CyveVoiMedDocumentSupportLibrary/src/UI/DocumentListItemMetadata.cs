@@ -26,8 +26,9 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
         private string _itemComparisonKey = String.Empty;
 
         /// <summary>
-        /// Copies every field from another instance, then rebuilds the comparison key from the
-        /// copied ids. The Adh is built from the source's dom key, so it reflects that string.
+        /// Copies the ids, names, date, view type, flags and locale of another instance, then
+        /// rebuilds the comparison key from the copied ids. The Adh is built from the source's dom
+        /// key, so it reflects that string.
         /// </summary>
         public DocumentListItemMetadata(DocumentListItemMetadata pMetadata)
         {
@@ -37,6 +38,9 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             _categoryName = pMetadata.CategoryName;
             _documentId = pMetadata.DocumentId;
             _documentType = pMetadata.DocumentTypeId;
+            _isPossible = pMetadata.IsPossible;
+            _isComboFavorite = pMetadata.IsCombinationFavorite;
+            _localeId = pMetadata.LocaleId;
             _lastModified = pMetadata.LastModified;
             _domKey = pMetadata.DomKey;
             _name = pMetadata.Name;

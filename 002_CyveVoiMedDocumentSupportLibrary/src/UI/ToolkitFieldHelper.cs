@@ -106,7 +106,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             if (IsSignatureField(iFieldType))
             {
                 // In print-only mode signature nodes give null, and GetToolkitFieldList adds that
-                // null to its result list.
+                // null to its result list without setting a value on it.
                 if (!(pIsPrintOnly))
                 {
                     //deserialize to a toolkit field
@@ -130,7 +130,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
         /// <param name="pAdditionalProperties"></param>
         private static void SetFieldValueFromAdditionalProperties(ToolkitField pToolkitField, object pAdditionalProperties)
         {
-            if (pAdditionalProperties != null)
+            if (pAdditionalProperties != null && pToolkitField != null)
             {
                 PropertyInfo[] objProperties = pAdditionalProperties.GetType().GetProperties();
 

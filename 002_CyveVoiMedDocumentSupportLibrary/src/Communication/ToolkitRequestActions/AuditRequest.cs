@@ -32,9 +32,9 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions
             paramList.Add("signerName", _signerName);
             paramList.Add("fieldId", _fieldId);
             paramList.Add("referencesJson", Convert.ToString(_documentMetadataJson));
-            // DateTime.ToString() with no format follows the current culture, so this text depends
-            // on the machine's regional settings.
-            paramList.Add("actionTimestamp", _actionTimestamp.ToString());
+            // Written in the invariant culture, so the text is the same whatever the machine's
+            // regional settings.
+            paramList.Add("actionTimestamp", _actionTimestamp.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
 		/// <summary>
