@@ -110,8 +110,10 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(responseXml);
 
-                // The handler is added on every call and each completion removes one copy; with
-                // calls overlapping, each completion still logs once per remaining copy.
+                // Removed before it is added, so one copy stays subscribed and each completion
+                // logs once, however many calls overlap. Removing with a new delegate works
+                // because delegates with the same target and method are equal.
+                _proxy.GetByteArrayResponseForRequestCompleted -= new GetByteArrayResponseForRequestCompletedEventHandler(AsyncRequestComplete);
                 _proxy.GetByteArrayResponseForRequestCompleted += new GetByteArrayResponseForRequestCompletedEventHandler(AsyncRequestComplete);
                 // The state object is passed as the user token only; nothing here aborts or times
                 // out the call.
@@ -139,10 +141,6 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             {
                 _Log.Info("Asynchronous request complete.");
             }
-
-            // Removing with a new delegate works because delegates with the same target and method
-            // are equal.
-            _proxy.GetByteArrayResponseForRequestCompleted -= new GetByteArrayResponseForRequestCompletedEventHandler(AsyncRequestComplete);
         }
 
         #endregion

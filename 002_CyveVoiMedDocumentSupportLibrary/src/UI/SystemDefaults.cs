@@ -94,13 +94,8 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             public static Font UnselectedTab { get { return _unselectedTabFont; } set { _unselectedTabFont = value; } }
             public static Font FieldNameFont { get { return _fieldNameFont; } set { _fieldNameFont = value; } }
 
-            /// <summary>
-            /// These getters and setters use the same fields as TabSelected and UnselectedTab, so
-            /// setting one changes the other; _captureTabSelectedFont and
-            /// _captureTabUnselectedTabFont are never read.
-            /// </summary>
-            public static Font CaptureTabSelected { get { return _tabSelectedFont; } set { _tabSelectedFont = value; } }
-            public static Font CaptureTabUnselectedTab { get { return _unselectedTabFont; } set { _unselectedTabFont = value; } }
+            public static Font CaptureTabSelected { get { return _captureTabSelectedFont; } set { _captureTabSelectedFont = value; } }
+            public static Font CaptureTabUnselectedTab { get { return _captureTabUnselectedTabFont; } set { _captureTabUnselectedTabFont = value; } }
             public static Font ButtonText { get { return _buttonTextFont; } set { _buttonTextFont = value; } }
             /// <summary>
             /// Used with RequiredFieldColor to mark required fields.

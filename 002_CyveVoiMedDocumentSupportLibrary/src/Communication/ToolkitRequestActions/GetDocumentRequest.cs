@@ -102,8 +102,12 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions
                     {
                         builder.Append(", ");
                     }
+                }
 
-                    builder.Length -=1;
+                // The separator after the last name is dropped.
+                if (builder.Length > 0)
+                {
+                    builder.Length -= 2;
                 }
                 
                 return builder.ToString();

@@ -135,9 +135,11 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions
           {
             sb.Append(", ");
           }
-          // Removes one character per item, the trailing space, so the output keeps its last
-          // comma.
-          sb.Length -= 1;
+        }
+        // The separator after the last name is dropped.
+        if (sb.Length > 0)
+        {
+          sb.Length -= 2;
         }
         return sb.ToString();
       }
