@@ -88,6 +88,7 @@ namespace CyveVo.Tests
             bool fromBytes = MousePen.HasInk(viewer.SignaturePad.Image, 120, 60);
             viewer.LoadSignatureFromBase64String(device.GetCompressedEncodedImage(true), device.UncompressedSize);
             bool fromCompressed = MousePen.HasInk(viewer.SignaturePad.Image, 120, 60);
+            long restoredLength = CompressionUtilities.UncompressSignatureBytes(Convert.FromBase64String(device.GetCompressedEncodedImage(true)), device.UncompressedSize).Length;
             viewer.LoadSignatureFromBase64String(device.GetCompressedEncodedImage(false), 0);
             bool fromUncompressed = MousePen.HasInk(viewer.SignaturePad.Image, 120, 60);
             File.Delete(file);
@@ -95,6 +96,7 @@ namespace CyveVo.Tests
             Assert.True(fromFile);
             Assert.True(fromBytes);
             Assert.True(fromCompressed);
+            Assert.Equal(device.UncompressedSize, restoredLength);
             Assert.True(fromUncompressed);
             Assert.False(MousePen.HasInk(viewer.SignaturePad.Image, 120, 100));
         }

@@ -69,6 +69,28 @@ namespace CyveVo.Tests
             Assert.False(MousePen.HasInk(device.SignaturePad.Image, 120, 100));
         }
 
+        [Fact]
+        public void EPadThatDoesNotOpenFailsTheStartAndCanStartAgain()
+        {
+            _devices.AttachEPad("{3C1A-01},ePad,1");
+            CaptureDeviceMetrics metrics = CaptureDeviceUtilities.DetermineCaptureDeviceType(_panel);
+            ePadCaptureDevice device = new ePadCaptureDevice(_panel, Field("1"), 0, CaptureDeviceUtilities.ePadProviderName, metrics, true);
+            device.Enabled = true;
+            _devices.AttachEPad("{3C1A-01},ePad,0");
+
+            Assert.Throws<InvalidOperationException>(() => device.StartCapture());
+            bool inUseAfterFailure = device.InUse;
+            bool padLeft = _panel.Controls.OfType<AxGIIEPad>().Any();
+            _devices.AttachEPad("{3C1A-01},ePad,1");
+            device.StartCapture();
+            MousePen.Line(_panel.Controls.OfType<AxGIIEPad>().Single(), 40, 200, 60);
+            device.EndCapture();
+
+            Assert.False(inUseAfterFailure);
+            Assert.False(padLeft);
+            Assert.True(MousePen.HasInk(device.SignaturePad.Image, 120, 60));
+        }
+
         [Theory]
         [InlineData("{3C1A-01},ePad-ink LCD,1", true)]
         [InlineData("INK-0001,Signature pad,1", false)]

@@ -376,8 +376,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
                 // compress the image
                 if (pIsCompressed)
                 {
-                    // The stream's internal buffer is compressed, so any spare capacity beyond
-                    // Length is included too.
+                    // The stream's written bytes are compressed, without its spare capacity.
                     bytes = CompressionUtilities.CompressSignatureBytes(tMemoryStream);
                 }
 
@@ -525,6 +524,10 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
             _signaturePad.MouseMove -= new MouseEventHandler(picSignature_MouseMove);
             _signaturePad.MouseDown -= new MouseEventHandler(picSignature_MouseDown);
             _signaturePad.MouseUp -= new MouseEventHandler(picSignature_MouseUp);
+
+            _padBitmap.Dispose();
+            _graphics.Dispose();
+            _drawingPen.Dispose();
 
             _container = null;
             _signaturePad = null;

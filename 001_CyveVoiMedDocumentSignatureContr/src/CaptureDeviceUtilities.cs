@@ -86,6 +86,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
             _log.Debug("Checking to see if ePad capture device exists.");
 
             bool tReturn = false;
+            AxGIIEPADLib.AxGIIEPad tEPAD = null;
             try
             {
                 
@@ -107,7 +108,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
                     return false;
 
                 _log.Debug("About to try to create new ePad ActiveX wrapper.");
-                var tEPAD = new AxGIIEPADLib.AxGIIEPad();
+                tEPAD = new AxGIIEPADLib.AxGIIEPad();
                 _log.Debug("ePad ActiveX wrapper created successfully.");
                 _log.Debug("Starting BeginInit on ePad ActiveX.");
                 tEPAD.BeginInit();
@@ -176,14 +177,19 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
                     }
                 }
 
-                // Removed only on success; after an exception the probe control stays in the
-                // container.
                 pUserControl.Controls.Remove(tEPAD);
-                tEPAD = null;
             }
             catch (Exception e)
             {
                 _log.Debug("Could not succesfully initialize ePad - device doesn't exist.", e);
+            }
+            finally
+            {
+                // Disposing the probe also takes it out of the container when a call above threw.
+                if (tEPAD != null)
+                {
+                    tEPAD.Dispose();
+                }
             }
             _log.Info("Found ePad = " + tReturn);
             return tReturn;
@@ -242,6 +248,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
         {
             _log.Debug("Checking to see if Topaz capture device exists.");
             bool tReturn = false;
+            global::Topaz.SigPlusNET tSigControl = null;
 
             try
             {
@@ -256,7 +263,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
                     return false;
                 }
 
-                var tSigControl = new global::Topaz.SigPlusNET();
+                tSigControl = new global::Topaz.SigPlusNET();
 
                 _log.Debug("Created new instance of Topaz SigPlusNet");
 
@@ -337,6 +344,14 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
             catch (Exception e)
             {
                 _log.Debug("Topaz device initialization failed - device doesn't exist.", e);
+            }
+            finally
+            {
+                // Disposing the probe also takes it out of the container when a call above threw.
+                if (tSigControl != null)
+                {
+                    tSigControl.Dispose();
+                }
             }
             _log.Debug("Found Topaz device = " + tReturn);
             return tReturn;

@@ -69,10 +69,10 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
             try
             {
                 // GetBuffer returns the whole internal array, which may be longer than the data
-                // written.
+                // written, so only the stream's length is written.
                 var tByteBuffer = pInput.GetBuffer();
 
-                pOutput.Write(tByteBuffer, 0, tByteBuffer.Length);
+                pOutput.Write(tByteBuffer, 0, Convert.ToInt32(pInput.Length));
                 // finish flushes the remaining deflate output; without it the compressed data
                 // would be truncated.
                 pOutput.finish();
@@ -103,9 +103,8 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
                 tCompressedByteArray = new byte[tUncompressedByteStream.Length];
                 tUncompressedByteStream.Read(tCompressedByteArray, 0, Convert.ToInt32(tUncompressedByteStream.Length));
 
-                // GetBuffer can carry trailing zero bytes past Length; they are Base64-encoded
-                // with the rest.
-                tCompressedByteArray = tUncompressedByteStream.GetBuffer();
+                // ToArray copies only the written bytes, without GetBuffer's spare capacity.
+                tCompressedByteArray = tUncompressedByteStream.ToArray();
             }
             catch (Exception e)
             {

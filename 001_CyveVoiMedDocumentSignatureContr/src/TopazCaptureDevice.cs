@@ -140,6 +140,8 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
       {
         Bitmap _clearButtonImage = (Bitmap)Image.FromStream(_streamImage);
         _capture.LCDSendGraphic(0, LCD_RETAIN_DATA, 0, 0, _clearButtonImage);
+        _clearButtonImage.Dispose();
+        _streamImage.Dispose();
       }
     }
 
@@ -296,6 +298,11 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
         // Once capture has ended, the tablet is cleared and the picture box holds the signature.
         Image _signatureImage = _inUse ? _capture.GetSigImage() : _signaturePad.Image;
         _signatureImage.Save(pFilePath);
+        // Only the image made for this save is released; the picture box keeps its own.
+        if (_inUse)
+        {
+          _signatureImage.Dispose();
+        }
       }
       catch (Exception ex)
       {
@@ -419,10 +426,12 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
             // Now we can uncompress the pulled out bytes.
             _rawBytes = CompressionUtilities.UncompressSignatureBytes(_encodedByteValue, _uncompressedSize);
             MemoryStream ms = new MemoryStream(_rawBytes);
-            Image tImage = Image.FromStream(ms);
-            MemoryStream ms2 = new MemoryStream();
-            tImage.Save(ms2, ImageFormat.Png);
-            return ms2.ToArray();
+            using (Image tImage = Image.FromStream(ms))
+            {
+              MemoryStream ms2 = new MemoryStream();
+              tImage.Save(ms2, ImageFormat.Png);
+              return ms2.ToArray();
+            }
           }
         }
         catch (Exception ex)

@@ -54,7 +54,17 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
 
     public override void LoadSignatureFromFile(string pFilePath)
     {
-      _signaturePad.Image = Image.FromFile(pFilePath);
+      // A copy is shown, so the file is not kept open; an image loaded before is released, but
+      // not the bitmap that the pad draws into.
+      Image tPrevious = _signaturePad.Image;
+      using (Image tImage = Image.FromFile(pFilePath))
+      {
+        _signaturePad.Image = new Bitmap(tImage);
+      }
+      if (tPrevious != null && tPrevious != _padBitmap)
+      {
+        tPrevious.Dispose();
+      }
     }
 
     public override void SaveSignatureToFile(string pFilePath)

@@ -84,23 +84,37 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
         _signaturePad.Visible = true;
         _signaturePad.Enabled = true;
         SetFocus();
-        OpenDevice();
         // Subscribed after OpenDevice, so events can only arrive once the data ranges used for
-        // scaling are set. OpenDevice failures return false and do not throw, so the handler is
-        // attached even when the device did not open.
+        // scaling are set. A device that did not open fails the start.
+        if (!OpenDevice())
+        {
+          throw new InvalidOperationException("The ePad device could not be opened: " + _ePadProviderName);
+        }
         _ePad.PadData += axGIIEPad1_PadData;
       }
       catch (Exception ex)
       {
         _log.Error("Error during initialization of ePad Capture device.", ex);
+        // A failed start releases the wrapper and frees the device, so a later StartCapture
+        // begins again with a fresh wrapper.
+        if (_ePad != null)
+        {
+          _ePad.Dispose();
+          _ePad = null;
+        }
+        lock (_lockObject)
+        {
+          _inUse = false;
+        }
+        DeviceBusy = false;
         throw;
       }
       _log.DebugFormat("Capturing started for field: {0}.", _sourceField.Name);
     }
 
     /// <summary>
-    /// Returns false only when opening throws. A false result from OpenConnection still returns
-    /// true and leaves the previous data ranges in place.
+    /// Returns false when opening throws or the connection does not open; the connection and
+    /// provider are then closed again.
     /// </summary>
     private bool OpenDevice()
     {
@@ -121,6 +135,10 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
           _xMax = _ePad.ConnGetDataRangeMaxX();
           _yMin = _ePad.ConnGetDataRangeMinY();
           _yMax = _ePad.ConnGetDataRangeMaxY(); 
+        }
+        else
+        {
+          throw new InvalidOperationException("The ePad connection did not open.");
         }
       }
       catch (Exception)
@@ -253,7 +271,17 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
       _log.Debug("Loading signature image from file for field: " + _sourceField.Name);
       try
       {
-        _signaturePad.Image = Image.FromFile(pFilePath);
+        // A copy is shown, so the file is not kept open; an image loaded before is released,
+        // but not the bitmap that the pad draws into.
+        Image tPrevious = _signaturePad.Image;
+        using (Image tImage = Image.FromFile(pFilePath))
+        {
+          _signaturePad.Image = new Bitmap(tImage);
+        }
+        if (tPrevious != null && tPrevious != _padBitmap)
+        {
+          tPrevious.Dispose();
+        }
       }
       catch (Exception ex)
       {
