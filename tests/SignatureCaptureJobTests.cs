@@ -187,16 +187,27 @@ namespace CyveVo.Tests
             canvas.EndCapture();
             string afterOneEnd = error;
             canvas.EndCapture();
-            Guid iid = Guid.Empty;
-            int supported, enabled;
-            int result = canvas.GetInterfaceSafetyOptions(ref iid, out supported, out enabled);
+            // A page's container asks for IDispatch to be made safe for untrusted callers.
+            Guid iid = new Guid("00020400-0000-0000-C000-000000000046");
+            int supported, enabledBefore, enabled;
+            canvas.GetInterfaceSafetyOptions(ref iid, out supported, out enabledBefore);
+            int setResult = canvas.SetInterfaceSafetyOptions(ref iid, 1, 1);
+            int getResult = canvas.GetInterfaceSafetyOptions(ref iid, out supported, out enabled);
+            int unsupportedResult = canvas.SetInterfaceSafetyOptions(ref iid, 2, 2);
+            Guid otherIid = Guid.Empty;
+            int otherResult = canvas.GetInterfaceSafetyOptions(ref otherIid, out _, out int otherEnabled);
 
             Assert.Equal("ePad", canvas.CaptureDeviceType);
             Assert.Null(afterOneEnd);
             Assert.StartsWith("An error occurred in: EndCapture that caused error message: ", error);
-            Assert.Equal(0, result);
-            Assert.Equal(3, supported);
-            Assert.Equal(3, enabled);
+            Assert.Equal(0, enabledBefore);
+            Assert.Equal(0, setResult);
+            Assert.Equal(0, getResult);
+            Assert.Equal(1, supported);
+            Assert.Equal(1, enabled);
+            Assert.NotEqual(0, unsupportedResult);
+            Assert.NotEqual(0, otherResult);
+            Assert.Equal(0, otherEnabled);
         }
     }
 }

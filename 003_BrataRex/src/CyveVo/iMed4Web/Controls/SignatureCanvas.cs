@@ -81,12 +81,20 @@ namespace CyveVo.iMed4Web.Controls
 
         private const string EventLogName = "SignatureCanvas";
         private const string EventLogType = "Application";
+        private const int E_FAIL = unchecked((int)0x80004005);
+        private const int E_NOINTERFACE = unchecked((int)0x80004002);
+        private static readonly Guid IID_IDispatch = new Guid("00020400-0000-0000-C000-000000000046");
+        private static readonly Guid IID_IDispatchEx = new Guid("A6EF9860-C720-11D0-9337-00A0C90DCAA9");
+        private static readonly Guid IID_IPersistStorage = new Guid("0000010A-0000-0000-C000-000000000046");
+        private static readonly Guid IID_IPersistStream = new Guid("00000109-0000-0000-C000-000000000046");
+        private static readonly Guid IID_IPersistPropertyBag = new Guid("37D84F60-42CB-11CE-8135-00AA004BB851");
         /// <summary>
         /// Log section
         /// </summary>
         private static readonly ILog mLog = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         private bool mWriteToEventLog;
+        private int mEnabledSafetyOptions;
         private CaptureDeviceMetrics mDetectedCaptureDeviceMetrics;
         private ICaptureDevice mCaptureDevice;
         private System.ComponentModel.IContainer components;
@@ -306,7 +314,9 @@ namespace CyveVo.iMed4Web.Controls
                 try
                 {
                     mLog.Debug("Retrieving the EncodedPngImageString property.");
-                    return Convert.ToBase64String(PngImageBytes);
+                    // PngImageBytes has already reported its own failure when it returns null.
+                    var pngBytes = PngImageBytes;
+                    return pngBytes == null ? string.Empty : Convert.ToBase64String(pngBytes);
                 }
                 catch (Exception ex)
                 {
@@ -375,19 +385,55 @@ namespace CyveVo.iMed4Web.Controls
 
         #region IObjectSafety Implementation
 
-        public int GetInterfaceSafetyOptions(ref Guid riid, out int pdwSupportedOptions, out int pdwEnabledOptions)
+        /// <summary>
+        /// Calls through the scripting interfaces can be made safe for untrusted callers, and
+        /// initialization through the persistence interfaces safe for untrusted data; no other
+        /// interface is offered as safe.
+        /// </summary>
+        private static int SupportedSafetyOptions(Guid pInterfaceId)
         {
-            ObjectSafetyOptions safetyOptions = ObjectSafetyOptions.INTERFACESAFE_FOR_UNTRUSTED_CALLER
-                | ObjectSafetyOptions.INTERFACESAFE_FOR_UNTRUSTED_DATA;
-
-            pdwSupportedOptions = (int)safetyOptions;
-            pdwEnabledOptions = (int)safetyOptions;
-
+            if (pInterfaceId == IID_IDispatch || pInterfaceId == IID_IDispatchEx || pInterfaceId == typeof(ISignatureCanvas).GUID)
+            {
+                return (int)ObjectSafetyOptions.INTERFACESAFE_FOR_UNTRUSTED_CALLER;
+            }
+            if (pInterfaceId == IID_IPersistStorage || pInterfaceId == IID_IPersistStream || pInterfaceId == IID_IPersistPropertyBag)
+            {
+                return (int)ObjectSafetyOptions.INTERFACESAFE_FOR_UNTRUSTED_DATA;
+            }
             return 0;
         }
 
+        /// <summary>
+        /// Reports the options the interface supports, and as enabled only those of them that the
+        /// container has enabled through SetInterfaceSafetyOptions.
+        /// </summary>
+        public int GetInterfaceSafetyOptions(ref Guid riid, out int pdwSupportedOptions, out int pdwEnabledOptions)
+        {
+            pdwSupportedOptions = SupportedSafetyOptions(riid);
+            pdwEnabledOptions = mEnabledSafetyOptions & pdwSupportedOptions;
+
+            return pdwSupportedOptions == 0 ? E_NOINTERFACE : 0;
+        }
+
+        /// <summary>
+        /// Enables or disables the options in the mask; a mask with an option the interface does
+        /// not support fails with E_FAIL and changes nothing.
+        /// </summary>
         public int SetInterfaceSafetyOptions(ref Guid riid, int dwOptionSetMask, int dwEnabledOptions)
-        { return 0; }
+        {
+            int supportedOptions = SupportedSafetyOptions(riid);
+
+            if (supportedOptions == 0)
+            {
+                return E_NOINTERFACE;
+            }
+            if ((dwOptionSetMask & ~supportedOptions) != 0)
+            {
+                return E_FAIL;
+            }
+            mEnabledSafetyOptions = (mEnabledSafetyOptions & ~dwOptionSetMask) | (dwEnabledOptions & dwOptionSetMask);
+            return 0;
+        }
 
         #endregion
 
