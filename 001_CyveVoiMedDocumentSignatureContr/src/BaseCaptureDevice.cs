@@ -508,6 +508,23 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
         }
 
         /// <summary>
+        /// Shows a copy of the image file, so the file is not kept open; an image shown before is
+        /// released, but not the bitmap that the pad draws into.
+        /// </summary>
+        protected void ShowImageFromFile(string pFilePath)
+        {
+            Image tPrevious = _signaturePad.Image;
+            using (Image tImage = Image.FromFile(pFilePath))
+            {
+                _signaturePad.Image = new Bitmap(tImage);
+            }
+            if (tPrevious != null && tPrevious != _padBitmap)
+            {
+                tPrevious.Dispose();
+            }
+        }
+
+        /// <summary>
         /// Removes all references
         /// </summary>
         public virtual void Shutdown()

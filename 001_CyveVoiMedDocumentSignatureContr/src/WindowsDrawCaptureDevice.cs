@@ -54,17 +54,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
 
     public override void LoadSignatureFromFile(string pFilePath)
     {
-      // A copy is shown, so the file is not kept open; an image loaded before is released, but
-      // not the bitmap that the pad draws into.
-      Image tPrevious = _signaturePad.Image;
-      using (Image tImage = Image.FromFile(pFilePath))
-      {
-        _signaturePad.Image = new Bitmap(tImage);
-      }
-      if (tPrevious != null && tPrevious != _padBitmap)
-      {
-        tPrevious.Dispose();
-      }
+      ShowImageFromFile(pFilePath);
     }
 
     public override void SaveSignatureToFile(string pFilePath)
