@@ -55,13 +55,12 @@ namespace CyveVo.Tests
             XmlDocument first = toolkit.GetStoredDocumentDOM(new DocumentRequestEventArgs(5, firstId, 3, false, true));
             XmlDocument second = toolkit.GetDocumentDOM(new DocumentRequestEventArgs(5, secondId, 3, false, true));
             XmlDocument forUpdate = toolkit.GetStoredDocumentDOM(new DocumentRequestEventArgs(5, firstId, 3, true, true));
-            JavaScriptObject nothingStored = toolkit.GetDocumentJson(12, 5, 3);
 
             Assert.NotEqual(firstId, secondId);
             Assert.Equal("John Doe", PatientName(first));
             Assert.Equal("Mary Doe", PatientName(second));
             Assert.Equal("John Doe", PatientName(forUpdate));
-            Assert.Null(nothingStored);
+            Assert.ThrowsAny<JsonReaderException>(() => toolkit.GetDocumentJson(12, 5, 3));
         }
 
         [Fact]

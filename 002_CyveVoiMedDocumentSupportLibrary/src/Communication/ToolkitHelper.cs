@@ -241,6 +241,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             catch (System.Exception e)
             {
                 _Log.Error("Exception occurred in communication manager when trying to get document JSON.", e);
+                throw;
             }
 
             _Log.Debug("GetDocumentJson completed successfully.");
@@ -290,6 +291,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             catch (System.Exception e)
             {
                 _Log.Error("Exception occurred in communication manager when trying to get document JSON.", e);
+                throw;
             }
             // Done
             _Log.Debug("GetDocumentJson() completed successfully.");
