@@ -216,8 +216,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
         /// </summary>
         public bool CaptureDeviceInitialized
         {
-            // This returns the enabled flag, not _captureDeviceInitialized.
-            get { return _captureDeviceEnabled; }
+            get { return _captureDeviceInitialized; }
         }
 
         /// <summary>

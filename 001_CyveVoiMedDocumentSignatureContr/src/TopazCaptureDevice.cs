@@ -100,6 +100,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
 
         // !!NOTE!!: This causes it to work on the 1X1, but not the 4X3 - check DMP-433. - commenting out will break the UAT.
         _signaturePad.Controls.Add(_capture);
+        _captureDeviceInitialized = true;
         _log.Info("Topaz capture device initialization complete.");
       }
       catch (Exception ex)

@@ -45,11 +45,12 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
     }
 
     /// <summary>
-    /// No device to prepare. StartCapture calls this only to keep the same order as the other
-    /// devices.
+    /// No device to prepare, so it only marks the device initialized. StartCapture calls this to
+    /// keep the same order as the other devices.
     /// </summary>
     public override void InitializeCaptureDevice()
     {
+      _captureDeviceInitialized = true;
     }
 
     public override void LoadSignatureFromFile(string pFilePath)

@@ -102,6 +102,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
           _ePad.Dispose();
           _ePad = null;
         }
+        _captureDeviceInitialized = false;
         lock (_lockObject)
         {
           _inUse = false;
@@ -258,6 +259,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
         {
           _log.DebugFormat("ePad ActiveX wrapper already allocated using provider: {0} and field {1}.", _ePadProviderName, _sourceField.Name);
         }
+        _captureDeviceInitialized = true;
       }
       catch (Exception ex)
       {
