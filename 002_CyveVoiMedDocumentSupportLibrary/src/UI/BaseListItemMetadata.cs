@@ -35,8 +35,6 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
         public BaseListItemMetadata(string pItemMetadata)
         {
             _itemAdh = new Adh(pItemMetadata);
-            // Keys are read with the casing "categoryId" here, but the key-only constructor reads
-            // "categoryid".
             _categoryId = _itemAdh.GetInt("categoryId", -99);
             _specialtyId = _itemAdh.GetInt("specialtyId", -99);
             _packageMapId = _itemAdh.GetInt("packageMapId", -1);
@@ -69,7 +67,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             // InitializeDefaultValues must run first because it builds _itemAdh from _domKey, and
             // the reads below depend on it.
             InitializeDefaultValues();
-            _categoryId = _itemAdh.GetInt("categoryid", -99);
+            _categoryId = _itemAdh.GetInt("categoryId", -99);
             _specialtyId = _itemAdh.GetInt("specialtyId", -99);
             _packageMapId = _itemAdh.GetInt("packageMapId", -1);
             _isComboFavorite = _itemAdh.GetBool("isComboFavorite", false);
