@@ -103,8 +103,8 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
 
                 // typeof forces the interop assembly to load; if that fails the catch below
                 // reports no ePad.
-                var GIIEPadAssembly = Assembly.GetAssembly(typeof(AxGIIEPADLib.AxGIIEPad));
-                if (!File.Exists(GIIEPadAssembly.Location))
+                var tEPadAssembly = Assembly.GetAssembly(typeof(AxGIIEPADLib.AxGIIEPad));
+                if (!File.Exists(tEPadAssembly.Location))
                     return false;
 
                 _log.Debug("About to try to create new ePad ActiveX wrapper.");

@@ -38,7 +38,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
                 var buffer = new byte[2000];
                 int len;
 
-                while ((len = zInStream.read(buffer, 0, 2000)) > 0)
+                while ((len = zInStream.read(buffer, 0, buffer.Length)) > 0)
                 {
                     tUncompressedStream.Write(buffer, 0, len);
                 }

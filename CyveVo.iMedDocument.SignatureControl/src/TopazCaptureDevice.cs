@@ -56,7 +56,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
     /// <summary>
     /// Static, so the LCD capture mode is set only once per process, across all Topaz instances.
     /// </summary>
-    private static bool _lcdInitialiationComplete = false;
+    private static bool _lcdInitializationComplete = false;
 
     public SigPlusNET TopazCapture
     {
@@ -74,29 +74,29 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
         _capture = new SigPlusNET();
         _capture.PenUp += _capture_PenUp;
         _captureDeviceType = CaptureDeviceTypeEnum.Topaz;
-        // The 132 pixel height must match the Y image size and the sig window height set below.
-        _capture.Height = 132;
+        // The control's height must match the Y image size and the sig window height set below.
+        _capture.Height = SIGNATURE_BOX_HEIGHT;
         _capture.Width = SIGNATURE_BOX_WIDTH;
         _capture.SetImageXSize(SIGNATURE_BOX_WIDTH);
-        _capture.SetImageYSize(132);
+        _capture.SetImageYSize(SIGNATURE_BOX_HEIGHT);
         _capture.Location = new Point(0, 0);
         _capture.SetJustifyMode(5);
         _capture.ClearTablet();
         _capture.ClearSigWindow(0);
 
         // DMP - 553
-        if (_lcdInitialiationComplete == false &&
+        if (_lcdInitializationComplete == false &&
             _captureDeviceMetrics.HasLcd)
         {
           lock (_syncLock)
           {
             _capture.SetLCDCaptureMode(LCD_AUTO_CLEAR);
-            _lcdInitialiationComplete = true;
+            _lcdInitializationComplete = true;
           }
         }
         // Sig window 1 covers the full box. The clear button's PenUp handler later clears this
         // window.
-        _capture.SetSigWindow(1, 0, 0, Convert.ToInt16(SIGNATURE_BOX_WIDTH), Convert.ToInt16(132));
+        _capture.SetSigWindow(1, 0, 0, Convert.ToInt16(SIGNATURE_BOX_WIDTH), Convert.ToInt16(SIGNATURE_BOX_HEIGHT));
 
         // !!NOTE!!: This causes it to work on the 1X1, but not the 4X3 - check DMP-433. - commenting out will break the UAT.
         _signaturePad.Controls.Add(_capture);
@@ -133,16 +133,16 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
 
     private void LoadImageTemplate()
     {
-      Assembly _assembly = Assembly.GetExecutingAssembly();
-      Stream _streamImage = _assembly.GetManifestResourceStream("CyveVo.iMedDocument.SignatureControl.CaptureDevices.SignImageTemplate.bmp");
+      Assembly tAssembly = Assembly.GetExecutingAssembly();
+      Stream tImageStream = tAssembly.GetManifestResourceStream("CyveVo.iMedDocument.SignatureControl.CaptureDevices.SignImageTemplate.bmp");
       // If the embedded bitmap resource is absent, no template is sent and capture still goes
       // ahead.
-      if (_streamImage != null)
+      if (tImageStream != null)
       {
-        Bitmap _clearButtonImage = (Bitmap)Image.FromStream(_streamImage);
-        _capture.LCDSendGraphic(0, LCD_RETAIN_DATA, 0, 0, _clearButtonImage);
-        _clearButtonImage.Dispose();
-        _streamImage.Dispose();
+        Bitmap tClearButtonImage = (Bitmap)Image.FromStream(tImageStream);
+        _capture.LCDSendGraphic(0, LCD_RETAIN_DATA, 0, 0, tClearButtonImage);
+        tClearButtonImage.Dispose();
+        tImageStream.Dispose();
       }
     }
 
@@ -161,9 +161,9 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
               _showSignatureTemplate)
           {
             LoadImageTemplate();
-            // Mode 2 is LCD_RETAIN_DATA, which keeps the template graphic on screen while signing.
-            // ResetDevice sets it back to auto clear.
-            _capture.SetLCDCaptureMode(2);
+            // LCD_RETAIN_DATA keeps the template graphic on screen while signing. ResetDevice sets
+            // it back to auto clear.
+            _capture.SetLCDCaptureMode(LCD_RETAIN_DATA);
             // The hotspot rectangle sits over the clear button drawn by the template and should
             // match its location on the LCD.
             _capture.KeyPadAddHotSpot(0, 1, 106, 51, 36, 16);
@@ -297,12 +297,12 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
       try
       {
         // Once capture has ended, the tablet is cleared and the picture box holds the signature.
-        Image _signatureImage = _inUse ? _capture.GetSigImage() : _signaturePad.Image;
-        _signatureImage.Save(pFilePath);
+        Image tSignatureImage = _inUse ? _capture.GetSigImage() : _signaturePad.Image;
+        tSignatureImage.Save(pFilePath);
         // Only the image made for this save is released; the picture box keeps its own.
         if (_inUse)
         {
-          _signatureImage.Dispose();
+          tSignatureImage.Dispose();
         }
       }
       catch (Exception ex)
@@ -315,26 +315,26 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
     private void CompressAndEncodeImage(bool pIsCompressed)
     {
       _log.Info("Base64 encoding signature image.  Compressed setting: " + pIsCompressed);
-      byte[] _temp;
+      byte[] tImageBytes;
       try
       {
         // Sets the output image format before GetSigImage is called.
         _capture.SetImageFileFormat(0);
-        Image _signatureImage = _capture.GetSigImage();
+        Image tSignatureImage = _capture.GetSigImage();
 
-        _signaturePad.Image = _signatureImage;
+        _signaturePad.Image = tSignatureImage;
         _log.Debug("Updated picture box " + _signaturePad.Name + " with updated signature image.");
         MemoryStream ms = new MemoryStream();
-        _signatureImage.Save(ms, ImageFormat.Bmp);
-        _temp = new Byte[ms.Length];
+        tSignatureImage.Save(ms, ImageFormat.Bmp);
+        tImageBytes = new Byte[ms.Length];
         // The size before compression is kept, because decompression in PngImageBytes needs it.
         _uncompressedSize = ms.Length;
-        ms.Read(_temp, 0, Convert.ToInt32(ms.Length));
+        ms.Read(tImageBytes, 0, Convert.ToInt32(ms.Length));
         if (pIsCompressed)
         {
           // Compression reads from the stream, which the Read above has already advanced to the
           // end. The bytes just read are replaced with the compressed result.
-          _temp = CompressionUtilities.CompressSignatureBytes(ms);
+          tImageBytes = CompressionUtilities.CompressSignatureBytes(ms);
         }
       }
       catch (Exception ex)
@@ -343,7 +343,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
         throw;
       }
       // Now taking the raw bytes of the Zlib compressed image and performing a Base64 encode.
-      _compressedEncodedSigImage = Convert.ToBase64String(_temp);
+      _compressedEncodedSigImage = Convert.ToBase64String(tImageBytes);
     }
 
     public override string GetCompressedEncodedImage(bool pIsCompressed)
@@ -421,12 +421,11 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
           }
           else
           {
-            byte[] _rawBytes;
             // We must first get the raw bytes of the string - this is the string replaced from the value of the BLOB in the DB field.
-            byte[] _encodedByteValue = Convert.FromBase64String(_compressedEncodedSigImage);
+            byte[] tEncodedBytes = Convert.FromBase64String(_compressedEncodedSigImage);
             // Now we can uncompress the pulled out bytes.
-            _rawBytes = CompressionUtilities.UncompressSignatureBytes(_encodedByteValue, _uncompressedSize);
-            MemoryStream ms = new MemoryStream(_rawBytes);
+            byte[] tRawBytes = CompressionUtilities.UncompressSignatureBytes(tEncodedBytes, _uncompressedSize);
+            MemoryStream ms = new MemoryStream(tRawBytes);
             using (Image tImage = Image.FromStream(ms))
             {
               MemoryStream ms2 = new MemoryStream();

@@ -90,7 +90,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
         {
           throw new InvalidOperationException("The ePad device could not be opened: " + _ePadProviderName);
         }
-        _ePad.PadData += axGIIEPad1_PadData;
+        _ePad.PadData += _ePad_PadData;
       }
       catch (Exception ex)
       {
@@ -161,8 +161,8 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
     /// The cancel of the signature collection process is detected when the user press the backspace ("<--") key.<br />
     /// This cancel procedure is performed:<br />
     /// 1) Clean the image box where the signature pixel are shown.<br />
-    /// 1) Clean the drawing area where the signature pixels has been recorded while the capture process has been on.<br />
-    /// 1) Delete the signature.<br />
+    /// 2) Clean the drawing area where the signature pixels has been recorded while the capture process has been on.<br />
+    /// 3) Delete the signature.<br />
     /// </summary>
     public override void CancelCapture()
     {
@@ -180,7 +180,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
     /// End of the signature capture process.<br />
     /// The end capture procedure is performed on:<br />
     /// 1) At the end of the capture process there is a routine to clean the ePad screen.<br />
-    /// 1) Disable Pen Data events.<br />
+    /// 2) Disable Pen Data events.<br />
     /// </summary>
     public override void EndCapture()
     {
@@ -216,7 +216,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
       {
         // Runs even when closing throws, so the handler is always detached, the wrapper is always
         // released and _inUse is always reset, and a later StartCapture can begin again.
-        _ePad.PadData -= axGIIEPad1_PadData;
+        _ePad.PadData -= _ePad_PadData;
         _log.Debug("About to call the Dispose() method on the ePad device wrapper for field: " + _sourceField.Name);
         _ePad.Dispose();
         _log.Debug("ePad dispose complete for field: " + _sourceField.Name);
@@ -329,7 +329,7 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
       }
     }
 
-    private void axGIIEPad1_PadData(object sender, AxGIIEPADLib._DGIIEPadEvents_PadDataEvent e)
+    private void _ePad_PadData(object sender, AxGIIEPADLib._DGIIEPadEvents_PadDataEvent e)
     {
       // Guard against instance where signature folio is captured after user closes screens.
       if (!_enabled | !_inUse)
