@@ -22,7 +22,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
 
             // Only code 200 counts as a successful verification; every other code is treated as
             // failure.
-            _verificationSucceeded = code == 200 ? true : false;
+            _verificationSucceeded = code == 200;
             _message = pResponse.SelectSingleNode("//result/message").InnerText;
             _userMessage = pResponse.SelectSingleNode("//userMessage").InnerText;
         }

@@ -92,7 +92,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
 
                 // Get the response, return the body if 200, otherwise throw
                 // a WebException with a localization neutral reason.
-                response = (WebResponse)request.GetResponse();
+                response = request.GetResponse();
                 // The caller owns the returned stream and the response behind it, and must close
                 // it to release the connection.
                 responseStream = response.GetResponseStream();
@@ -151,8 +151,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             string content = GetStringResponse();
             // The cast throws InvalidCastException if the reply's top level is not a JSON object,
             // for example an array.
-            JavaScriptObject obj = (JavaScriptObject)JavaScriptConvert.DeserializeObject(content);
-            return obj;
+            return (JavaScriptObject)JavaScriptConvert.DeserializeObject(content);
         }
 
         /// <summary>

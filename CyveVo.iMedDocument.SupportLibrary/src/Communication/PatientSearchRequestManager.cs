@@ -94,10 +94,9 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <summary>
         /// Added for backwards compatibility 2010-09-15
         /// </summary>
-        public new string ServerName
+        public string ServerName
         {
-            // Reads and writes the shared parameter container and hides the base ServerName with
-            // new, so a call through a base-class reference reaches a different member.
+            // Reads and writes the shared parameter container.
             get { return _httpParams.ServerName; }
             set { _httpParams.ServerName = value; }
         }

@@ -38,8 +38,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         psAction.Practitioner);
 
       // The cast fails if the service returns anything other than a JSON array.
-      JavaScriptArray jsonArray = (JavaScriptArray)JavaScriptConvert.DeserializeObject(results);
-      return jsonArray;
+      return (JavaScriptArray)JavaScriptConvert.DeserializeObject(results);
     }
 
     public string ServerName

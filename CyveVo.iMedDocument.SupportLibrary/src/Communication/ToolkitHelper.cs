@@ -273,8 +273,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             request.StoredDocumentId = pStoredDocumentId;
 
             // Create a document info object
-            int iStoredDocId = Convert.ToInt32(pStoredDocumentId);
-            var docInfo = new ToolkitRequest.DocumentInfo(iStoredDocId, false);
+            var docInfo = new ToolkitRequest.DocumentInfo(pStoredDocumentId, false);
             // Add the document info object to the list of doc Info objects
             request.DocumentList.Add(docInfo);
             //Set our output format
@@ -464,9 +463,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             request.OutputFormat = Enums.OutputFormat.PDF;
             request.IsUpdateDocumentRequest = pIsUpdateDocument;
 
-            Stream mStream = CommunicationUtilities.GetResponseMemoryStream(_communicationManager.GetStreamResponse());
-
-            return mStream;
+            return CommunicationUtilities.GetResponseMemoryStream(_communicationManager.GetStreamResponse());
         }
         /// <summary>
         /// This method passes the elctronic signature parameters to the commmunications manager and

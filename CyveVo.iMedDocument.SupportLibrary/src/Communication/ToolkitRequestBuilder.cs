@@ -132,8 +132,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <returns></returns>
         public ToolkitRequest CreateToolkitRequest()
         {
-            ToolkitRequest toolkitRequest = new ToolkitRequest();
-            return toolkitRequest;
+            return new ToolkitRequest();
         }
         
         /// <summary>
@@ -160,7 +159,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         private BaseToolkitRequestAction GetActionByType(RequestActionType pRequestType)
         {
             // The indexer throws KeyNotFoundException for a type not added in the constructor.
-            return (BaseToolkitRequestAction)_actionHashtable[pRequestType];
+            return _actionHashtable[pRequestType];
         }
         
         /// <summary>
@@ -185,8 +184,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             JsonToolkitRequestSerializer jsonSerializer = new JsonToolkitRequestSerializer();
             // The format is forced to JSON on the request object before serializing.
             pToolkitRequest.OutputFormat = Enums.OutputFormat.JSON;
-            string jsonString = jsonSerializer.Serialize(pToolkitRequest);
-            return jsonString;
+            return jsonSerializer.Serialize(pToolkitRequest);
         }
         
         /// <summary>

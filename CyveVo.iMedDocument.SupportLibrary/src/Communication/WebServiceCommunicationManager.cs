@@ -27,8 +27,6 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <returns></returns>
         public override Stream GetStreamResponse()
         {
-            MemoryStream memoryStream = null;
-
             try
             {
                 // The unencoded form is needed because the text is parsed as XML next; with JSON
@@ -39,8 +37,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
                 doc.LoadXml(responseXml);
 
                 // The whole reply is held in memory before the stream is returned.
-                memoryStream = new MemoryStream(_proxy.GetByteArrayResponseForRequest(doc.DocumentElement));
-                return memoryStream;
+                return new MemoryStream(_proxy.GetByteArrayResponseForRequest(doc.DocumentElement));
             }
             catch (WebException wex)
             {
@@ -69,14 +66,13 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <returns></returns>
         public override XmlDocument GetXmlResponse()
         {
-            XmlDocument dataConvertedToXML = null;
             string responseXml = _requestBuilder.GetToolkitRequest(false);
 
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(responseXml);
 
             string convertedToString = _proxy.GetStringResponseForRequest(doc.DocumentElement);
-            dataConvertedToXML = new XmlDocument();
+            XmlDocument dataConvertedToXML = new XmlDocument();
             // A null resolver stops the reply from loading external DTDs or entities.
             dataConvertedToXML.XmlResolver = null;
             dataConvertedToXML.LoadXml(convertedToString);
@@ -93,8 +89,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             string content = GetStringResponse();
 
             // The cast throws if the reply is not a JSON object.
-            JavaScriptObject obj = (JavaScriptObject) JavaScriptConvert.DeserializeObject(content);
-            return obj;
+            return (JavaScriptObject) JavaScriptConvert.DeserializeObject(content);
         }
 
         /// <summary>

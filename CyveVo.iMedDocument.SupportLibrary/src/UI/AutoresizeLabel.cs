@@ -47,7 +47,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 
       private void ResizeLabel()
       {
-         ControlSize cs = new ControlSize((Control)this);
+         ControlSize cs = new ControlSize(this);
          // Setting Height raises SizeChanged again; this stops once the measured height matches
          // the current height.
          this.Height = cs.Height;

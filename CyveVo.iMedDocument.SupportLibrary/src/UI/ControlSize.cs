@@ -55,8 +55,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
                 // / 15.6 gives 3.03, which becomes 4 lines.
                 float tempLineNumber = Convert.ToSingle(Math.Ceiling(_height / _singleLineHeight));
                 int newlineCount = GetNewlineCount(textString);
-                int totalLines = Convert.ToInt32(Math.Ceiling(tempLineNumber));
-                _numberOfLines = totalLines;
+                _numberOfLines = Convert.ToInt32(Math.Ceiling(tempLineNumber));
             }
 
             return CalculatedHeight;

@@ -134,8 +134,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 
         public DocumentListItemMetadata Clone()
         {
-            DocumentListItemMetadata clonedMetadata = new DocumentListItemMetadata(this);
-            return clonedMetadata;
+            return new DocumentListItemMetadata(this);
         }
 
         public int DocumentId

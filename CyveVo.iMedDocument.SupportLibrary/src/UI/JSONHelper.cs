@@ -133,7 +133,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             List<int> retVal = new List<int>();
             JavaScriptArray localeArray = (JavaScriptArray)pDocumentObject["locales"];
             // Each element is unboxed to int, so a locale stored as a long or a string throws.
-            foreach (int locale in (List<object>)localeArray)
+            foreach (int locale in localeArray)
             {
                 retVal.Add(locale);
             }

@@ -24,7 +24,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 		{
 			JavaScriptArray options = (JavaScriptArray)pFieldObject["listOptions"];
 			List<ToolkitFieldListItem> listOptions = new List<ToolkitFieldListItem>();
-			foreach (JavaScriptObject option in (List<object>)options)
+			foreach (JavaScriptObject option in options)
 			{
 				int optionId = Convert.ToInt32(option["id"]);
 				int optionNumber = Convert.ToInt32(option["numericValue"]);
@@ -33,7 +33,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 				string optionPrompt = Convert.ToString(option["prompt"]);
 				JavaScriptArray optionText = (JavaScriptArray)option["text"];
 				Dictionary<int, string> optionTextDictionary = new Dictionary<int, string>();
-				foreach (JavaScriptObject text in (List<object>)optionText)
+				foreach (JavaScriptObject text in optionText)
 				{
 					int textLocaleId = Convert.ToInt32(text["localeId"]);
 					string textValue = Convert.ToString(text["text"]);
@@ -56,7 +56,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 		{
 			JavaScriptArray ruleCollection = (JavaScriptArray)pFieldObject["rules"];
 			List<ToolkitFieldRule> addedRules = new List<ToolkitFieldRule>();
-			foreach(JavaScriptObject jsonRule in (List<object>)ruleCollection)
+			foreach(JavaScriptObject jsonRule in ruleCollection)
 			{
 				int ruleId = Convert.ToInt32(jsonRule["Id"]);
 				int ruleTypeId = Convert.ToInt32(jsonRule["RuleTypeId"]);
@@ -178,7 +178,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
         /// </summary>
         private void CreateDisplayNameCollection(ToolkitField pField, JavaScriptArray pDisplayNameArray)
         {
-            foreach (JavaScriptObject displayName in (List<object>)pDisplayNameArray)
+            foreach (JavaScriptObject displayName in pDisplayNameArray)
             {
                 int localeId = JSONHelper.GetIntValue(displayName, "localeId", 1);
                 string type = JSONHelper.GetStringValue(displayName, "type");
@@ -197,7 +197,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 
 		protected void AddPrompts(Dictionary<int, string> pArray, JavaScriptArray pJsonArray)
 		{
-			foreach(JavaScriptObject obj in (List<object>)pJsonArray)
+			foreach(JavaScriptObject obj in pJsonArray)
 			{
 				int localeId = JSONHelper.GetIntValue(obj, "localeId", 1);
 				string value = JSONHelper.GetStringValue(obj, "text");
@@ -213,7 +213,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 
 		protected void AddArray(Dictionary<int, string> pArray, JavaScriptArray pJsonArray)
 		{
-			foreach(JavaScriptObject obj in (List<object>)pJsonArray)
+			foreach(JavaScriptObject obj in pJsonArray)
 			{
 				int localeId = JSONHelper.GetIntValue(obj, "localeId", 1);
 				pArray.Add(localeId, JSONHelper.GetStringValue(obj, "text"));

@@ -31,7 +31,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions
             paramList.Add("auditActionType", Convert.ToString((int)_auditActionType));
             paramList.Add("signerName", _signerName);
             paramList.Add("fieldId", _fieldId);
-            paramList.Add("referencesJson", Convert.ToString(_documentMetadataJson));
+            paramList.Add("referencesJson", _documentMetadataJson);
             // Written in the invariant culture, so the text is the same whatever the machine's
             // regional settings.
             paramList.Add("actionTimestamp", _actionTimestamp.ToString(System.Globalization.CultureInfo.InvariantCulture));

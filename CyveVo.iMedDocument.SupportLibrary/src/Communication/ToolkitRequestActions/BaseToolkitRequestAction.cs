@@ -56,7 +56,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions
     {
       ToolkitRequest.DocumentInfo docInfo = new ToolkitRequest.DocumentInfo(pId, pPossible, pType, pGuid, pName, pCategoryId);
       // The document goes into either the possible list or the definite list, never both.
-      if (Convert.ToBoolean(pPossible))
+      if (pPossible)
       {
         _possibleDocumentList.Add(docInfo);
         return;

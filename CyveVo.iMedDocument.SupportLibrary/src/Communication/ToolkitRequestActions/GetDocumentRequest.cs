@@ -94,7 +94,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions
                 foreach (ToolkitRequest.DocumentInfo info in _documentList)
                 {
                     builder.Append(info.Name);
-                    if (Convert.ToBoolean(info.PossibleStatus))
+                    if (info.PossibleStatus)
                     {
                         builder.Append(" (Possible), ");
                     }

@@ -127,7 +127,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions
         foreach (ToolkitRequest.DocumentInfo info in _documentList)
         {
           sb.Append(info.Name);
-          if (Convert.ToBoolean(info.PossibleStatus))
+          if (info.PossibleStatus)
           {
             sb.Append(" (Possible), ");
           }

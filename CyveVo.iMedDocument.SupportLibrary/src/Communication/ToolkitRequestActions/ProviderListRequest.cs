@@ -30,7 +30,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions
 
         #endregion
 
-        #region Ovverride Methods
+        #region Override Methods
 
         /// <summary>
         /// Only the search term is sent. An empty term goes out as "searchTerm=".
