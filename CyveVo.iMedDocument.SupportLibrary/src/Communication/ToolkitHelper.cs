@@ -887,8 +887,8 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <param name="docMetadata"></param>
         public void AuditSignatureCleared(string fieldId, DateTime clearTime, DocumentInstanceInfo docMetadata)
         {
-            var request = "Sending audit information for clear signature on field Id: " + fieldId;
-            _Log.Info(request);
+            var requestMessage = "Sending audit information for clear signature on field Id: " + fieldId;
+            _Log.Info(requestMessage);
 
             _communicationManager.RequestBuilder.SetCurrentAction(Enums.RequestActionType.Audit);
 
@@ -901,17 +901,17 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             auditRequest.SignerName = string.Empty;
 
             // create our struct to send to the communications manager
-            var cAsyncReqObj = new AsyncRequestState();
+            var requestState = new AsyncRequestState();
             // Set the request object message property to our request string
-            cAsyncReqObj.RequestMessage = request;
+            requestState.RequestMessage = requestMessage;
             // Set the request object request type to Other
-            cAsyncReqObj.RequestType = (int)Enums.RequestType.Other;
+            requestState.RequestType = (int)Enums.RequestType.Other;
             // Set the request object request subtype to ClearSignature
-            cAsyncReqObj.RequestSubType = (int)Enums.OtherSubType.ClearSignature;
+            requestState.RequestSubType = (int)Enums.OtherSubType.ClearSignature;
 
             try
             {
-                _communicationManager.FireAndForget(cAsyncReqObj);
+                _communicationManager.FireAndForget(requestState);
             }
                 //Log but do not throw
             catch (Exception ex)
@@ -933,8 +933,8 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <param name="docMetadata"></param>
         public void AuditSignatureCompleted(string fieldId, string signerName, DateTime saveTime, DocumentInstanceInfo docMetadata)
         {
-            var request = "Sending audit information for save signature on field Id: " + fieldId;
-            _Log.Info(request);
+            var requestMessage = "Sending audit information for save signature on field Id: " + fieldId;
+            _Log.Info(requestMessage);
 
             _communicationManager.RequestBuilder.SetCurrentAction(Enums.RequestActionType.Audit);
 
@@ -946,17 +946,17 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             auditRequest.SignerName = signerName;
 
             // create our struct to send to the communications manager
-            var cAsyncReqObj = new AsyncRequestState();
+            var requestState = new AsyncRequestState();
             // Set the request object message property to our request string
-            cAsyncReqObj.RequestMessage = request;
+            requestState.RequestMessage = requestMessage;
             // Set the request object request type to Other
-            cAsyncReqObj.RequestType = (int)Enums.RequestType.Other;
+            requestState.RequestType = (int)Enums.RequestType.Other;
             // Set the request object request subtype to CompleteSignature
-            cAsyncReqObj.RequestSubType = (int)Enums.OtherSubType.CompleteSignature;
+            requestState.RequestSubType = (int)Enums.OtherSubType.CompleteSignature;
 
             try
             {
-                _communicationManager.FireAndForget(cAsyncReqObj);
+                _communicationManager.FireAndForget(requestState);
                 _Log.Debug("AuditSignatureCompleted completed successfully.");
             }
             //Log but do not throw

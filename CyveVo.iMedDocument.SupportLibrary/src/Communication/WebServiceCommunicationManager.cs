@@ -31,10 +31,10 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
             {
                 // The unencoded form is needed because the text is parsed as XML next; with JSON
                 // output LoadXml fails.
-                string responseXml = _requestBuilder.GetToolkitRequest(false);
+                string requestXml = _requestBuilder.GetToolkitRequest(false);
                 
                 XmlDocument doc = new XmlDocument();
-                doc.LoadXml(responseXml);
+                doc.LoadXml(requestXml);
 
                 // The whole reply is held in memory before the stream is returned.
                 return new MemoryStream(_proxy.GetByteArrayResponseForRequest(doc.DocumentElement));
@@ -52,10 +52,10 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <returns></returns>
         public override string GetStringResponse()
         {
-            string responseXml = _requestBuilder.GetToolkitRequest(false);
+            string requestXml = _requestBuilder.GetToolkitRequest(false);
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(responseXml);
+            doc.LoadXml(requestXml);
 
             return _proxy.GetStringResponseForRequest(doc.DocumentElement);
         }
@@ -66,10 +66,10 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         /// <returns></returns>
         public override XmlDocument GetXmlResponse()
         {
-            string responseXml = _requestBuilder.GetToolkitRequest(false);
+            string requestXml = _requestBuilder.GetToolkitRequest(false);
 
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(responseXml);
+            doc.LoadXml(requestXml);
 
             string convertedToString = _proxy.GetStringResponseForRequest(doc.DocumentElement);
             XmlDocument dataConvertedToXML = new XmlDocument();
@@ -100,10 +100,10 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication
         {
             try
             {
-                string responseXml = _requestBuilder.GetToolkitRequest(false);
+                string requestXml = _requestBuilder.GetToolkitRequest(false);
 
                 XmlDocument doc = new XmlDocument();
-                doc.LoadXml(responseXml);
+                doc.LoadXml(requestXml);
 
                 // Removed before it is added, so one copy stays subscribed and each completion
                 // logs once, however many calls overlap. Removing with a new delegate works

@@ -63,15 +63,15 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 		public int GetInt(string name, int pDefaultValue)
 		{
 			var result = -1;
-			var pValue = Get(name);
+			var value = Get(name);
 
-			if (string.IsNullOrEmpty(pValue))
+			if (string.IsNullOrEmpty(value))
 			{
 				result = pDefaultValue; //Use the given default value
 			}
 			else
 			{
-				result = Convert.ToInt32(pValue);
+				result = Convert.ToInt32(value);
 			}
 
 			return result;
@@ -90,29 +90,29 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 		public bool GetBool(string name, bool pDefaultValue)
 		{
 			var result = false;
-			var pValue = Get(name);
+			var value = Get(name);
 
 			// A missing or empty value stays empty, so the check below returns pDefaultValue.
-			if (!string.IsNullOrEmpty(pValue))
+			if (!string.IsNullOrEmpty(value))
 			{
 				//Accepts 0 or 1 as value from ADH
-				if (pValue.Equals("0"))
+				if (value.Equals("0"))
 				{
-					pValue = "false";
+					value = "false";
 				}
-				if (pValue.Equals("1"))
+				if (value.Equals("1"))
 				{
-					pValue = "true";
+					value = "true";
 				}
 			}
 
-			if (string.IsNullOrEmpty(pValue))
+			if (string.IsNullOrEmpty(value))
 			{
 				result = pDefaultValue; //Use the given default value
 			}
 			else
 			{
-				result = Convert.ToBoolean(pValue);
+				result = Convert.ToBoolean(value);
 			}
 
 			return result;
@@ -146,11 +146,11 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 		{
 		}
 
-		public Adh(string adh, char psplitChar, string pnvpseparator)
+		public Adh(string adh, char pSplitChar, string pNvpSeparator)
 		{
-		    splitChar = psplitChar;
+		    splitChar = pSplitChar;
 		    _splitChars = new[] {_splitChar};
-			_nvpSeparator = pnvpseparator;
+			_nvpSeparator = pNvpSeparator;
 		    splitString(adh);
 		}
 

@@ -37,8 +37,8 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             _isConsentCategory = _itemAdh.GetBool("isConsentCategory", false);
 
             // nodeName takes priority. viewName is used only when nodeName is null or empty.
-            string nName = _itemAdh.Get("nodeName");
-            _name = string.IsNullOrEmpty(nName) ? _itemAdh.Get("viewName") : nName;
+            string nodeName = _itemAdh.Get("nodeName");
+            _name = string.IsNullOrEmpty(nodeName) ? _itemAdh.Get("viewName") : nodeName;
         }
 
         /// <summary>

@@ -31,23 +31,23 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             string strMultiItems = string.Empty;
 
             //construct the multiselect items in selection order, appending the necessary delimiter after each value item
-            foreach (ToolkitFieldListItem pListItem in pListItems)
+            foreach (ToolkitFieldListItem listItem in pListItems)
             {
                 // Only selected items are joined; the result follows list order, not the order in
                 // which items were clicked.
-                if (pListItem.Selected)
+                if (listItem.Selected)
                 {
                     //it has a delimiter defined, append the item to the multi items string
                     if (pDelimiterProps.DelimiterBeforeValue)
                     {
                         // Delimiter-before mode writes one item per line, e.g. "- Bark\r\n-
                         // Woof\r\n".
-                        strMultiItems = strMultiItems + pDelimiterProps.MultiSelectDelimiter + " " + pListItem.GetValue(localeId).TrimStart() + "\r\n";
+                        strMultiItems = strMultiItems + pDelimiterProps.MultiSelectDelimiter + " " + listItem.GetValue(localeId).TrimStart() + "\r\n";
                     }
                     else
                     {
                         // Delimiter-after mode gives "Bark, Woof, " when the delimiter is ", ".
-                        strMultiItems = strMultiItems + pListItem.GetValue(localeId).TrimStart() + pDelimiterProps.MultiSelectDelimiter;
+                        strMultiItems = strMultiItems + listItem.GetValue(localeId).TrimStart() + pDelimiterProps.MultiSelectDelimiter;
                     }
                 }
             }
@@ -66,23 +66,23 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
 
         public static List<ToolkitField> GetToolkitFieldList(XmlNodeList pFieldNodeList, DocumentSchemaXPathManager pSchemaMgr, bool pIsPrintOnly, object pAdditionalProperties)
         {
-            List<ToolkitField> pToolkitFields = new List<ToolkitField>();
-            ToolkitField pToolkitField;
+            List<ToolkitField> toolkitFields = new List<ToolkitField>();
+            ToolkitField toolkitField;
 
             //iterate through the nodes, calling serialization helper methods
-            foreach (XmlNode pNode in pFieldNodeList)
+            foreach (XmlNode fieldNode in pFieldNodeList)
             {
                 //call factory method to get new instance of appropriate toolkit field, based on field type
-                pToolkitField = GetToolkitField(pNode, pSchemaMgr, pIsPrintOnly);
+                toolkitField = GetToolkitField(fieldNode, pSchemaMgr, pIsPrintOnly);
 
                 //sets any val from the aditional property, if any
-                SetFieldValueFromAdditionalProperties(pToolkitField, pAdditionalProperties);
+                SetFieldValueFromAdditionalProperties(toolkitField, pAdditionalProperties);
 
                 //add new toolkitfield to the result list
-                pToolkitFields.Add(pToolkitField);
+                toolkitFields.Add(toolkitField);
             }
 
-            return pToolkitFields;
+            return toolkitFields;
         }
 
         /// <summary>
@@ -96,9 +96,9 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
         /// <returns></returns>
         private static ToolkitField GetToolkitField(XmlNode pFieldNode, DocumentSchemaXPathManager pSchemaManager, bool pIsPrintOnly)
         {
-            ToolkitField pToolkitField = null;
+            ToolkitField toolkitField = null;
 
-            XmlFieldSerialization pSerializationHelper = new XmlFieldSerialization();
+            XmlFieldSerialization serializationHelper = new XmlFieldSerialization();
             // Throws if the node has no "type" attribute or its value is not an integer.
             int iFieldType = Convert.ToInt32(pFieldNode.Attributes["type"].Value);
 
@@ -110,16 +110,16 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
                 if (!(pIsPrintOnly))
                 {
                     //deserialize to a toolkit field
-                    pToolkitField = pSerializationHelper.DeserializeXmlSignatureField(pFieldNode, pSchemaManager);
+                    toolkitField = serializationHelper.DeserializeXmlSignatureField(pFieldNode, pSchemaManager);
                 }
             }
             else
             {
                 // instance a normal toolkit field
-                pToolkitField = pSerializationHelper.DeserializeXmlField(pFieldNode, pSchemaManager);
+                toolkitField = serializationHelper.DeserializeXmlField(pFieldNode, pSchemaManager);
             }
 
-            return pToolkitField;
+            return toolkitField;
         }
 
         /// <summary>
@@ -134,18 +134,18 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             {
                 PropertyInfo[] objProperties = pAdditionalProperties.GetType().GetProperties();
 
-                foreach (PropertyInfo pProp in objProperties)
+                foreach (PropertyInfo property in objProperties)
                 {
                     // Names are compared after GetHashValue, so "First Name|x" matches a property
                     // called FirstName.
-                    string strPropName = GetHashValue(pProp.Name);
+                    string strPropName = GetHashValue(property.Name);
                     string strToolkitName = GetHashValue(pToolkitField.Name);
 
                     // Every matching property is applied in turn, so the last match wins.
                     if (strPropName.Equals(strToolkitName))
                     {
                         // Convert.ToString turns a null property value into an empty string.
-                        string strPropValue = Convert.ToString(pProp.GetValue(pAdditionalProperties, null));
+                        string strPropValue = Convert.ToString(property.GetValue(pAdditionalProperties, null));
                         pToolkitField.SetValue(strPropValue);
                     }
                 }
@@ -196,7 +196,7 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
         public static ToolkitField GetToolkitField(JavaScriptObject pField)
         {
             ToolkitField toolkitField = null;
-            JsonFieldSerialization pJsonFieldSerializationHelper = new JsonFieldSerialization();
+            JsonFieldSerialization jsonFieldSerializationHelper = new JsonFieldSerialization();
 
             // The "type" entry must be present and convertible to an integer.
             int fieldType = Convert.ToInt32(pField["type"]);
@@ -206,12 +206,12 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
             if (IsSignatureField(fieldType))
             {
                 //call the factory method
-                toolkitField = pJsonFieldSerializationHelper.DeserializeJsonSignatureField(pField);
+                toolkitField = jsonFieldSerializationHelper.DeserializeJsonSignatureField(pField);
             }
             else
             {
                 //call the factory method
-                toolkitField = pJsonFieldSerializationHelper.DeserializeJsonField(pField);
+                toolkitField = jsonFieldSerializationHelper.DeserializeJsonField(pField);
             }
 
             return toolkitField;
@@ -246,15 +246,13 @@ namespace CyveVo.iMedDocument.SupportLibrary.UI
         public static List<ToolkitField> GetToolkitFieldsFromDocument(XmlDocument pDocument, bool pIsPrintOnly)
         {
             //create instance of the schema xpath manager
-            DocumentSchemaXPathManager pSchemaManager = new DocumentSchemaXPathManager(pDocument);
+            DocumentSchemaXPathManager schemaManager = new DocumentSchemaXPathManager(pDocument);
 
             //Query the incoming document and place the nodes into a list
-            XmlNodeList pFields = pDocument.SelectNodes(pSchemaManager.FieldNodeXPath);
+            XmlNodeList fieldNodes = pDocument.SelectNodes(schemaManager.FieldNodeXPath);
 
             // No additional properties are passed, so field values come only from the document.
-            List<ToolkitField> lstToolkitFields = GetToolkitFieldList(pFields, pSchemaManager, pIsPrintOnly, null);
-
-            return lstToolkitFields;
+            return GetToolkitFieldList(fieldNodes, schemaManager, pIsPrintOnly, null);
         }
     }
 }

@@ -22,10 +22,10 @@ namespace CyveVo.iMedDocument.SupportLibrary.Communication.ToolkitRequestActions
             pToolkitRequest.Detail.ContentParametersCData.Add("userId", _userId);
 
             //Always pass this in base64 encoded
-            byte[] passcodeCharArray = System.Text.Encoding.UTF8.GetBytes(_passcode);
+            byte[] passcodeBytes = System.Text.Encoding.UTF8.GetBytes(_passcode);
             // Base64 changes only the representation of the passcode. "encoded=True" tells the
             // server to reverse it, since Convert.ToString(true) gives "True".
-            pToolkitRequest.Detail.ContentParametersCData.Add("passCode", Convert.ToBase64String(passcodeCharArray));
+            pToolkitRequest.Detail.ContentParametersCData.Add("passCode", Convert.ToBase64String(passcodeBytes));
             pToolkitRequest.Detail.AddParameter("encoded", Convert.ToString(true));
         }
 
