@@ -425,12 +425,12 @@ namespace CyveVo.iMedDocument.SignatureControl.CaptureDevices
             byte[] tEncodedBytes = Convert.FromBase64String(_compressedEncodedSigImage);
             // Now we can uncompress the pulled out bytes.
             byte[] tRawBytes = CompressionUtilities.UncompressSignatureBytes(tEncodedBytes, _uncompressedSize);
-            MemoryStream ms = new MemoryStream(tRawBytes);
-            using (Image tImage = Image.FromStream(ms))
+            MemoryStream tBmpStream = new MemoryStream(tRawBytes);
+            using (Image tImage = Image.FromStream(tBmpStream))
             {
-              MemoryStream ms2 = new MemoryStream();
-              tImage.Save(ms2, ImageFormat.Png);
-              return ms2.ToArray();
+              MemoryStream tPngStream = new MemoryStream();
+              tImage.Save(tPngStream, ImageFormat.Png);
+              return tPngStream.ToArray();
             }
           }
         }

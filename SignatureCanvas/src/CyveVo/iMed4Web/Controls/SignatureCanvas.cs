@@ -113,7 +113,7 @@ namespace CyveVo.iMed4Web.Controls
 
             try
             {
-                Font = new Font(@"Microsoft Sans Serif", (float)12, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
+                Font = new Font(@"Microsoft Sans Serif", 12F, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
 
                 XmlConfigurator.Configure();
                 mLog.Info("Starting load of test form.");
