@@ -16,7 +16,7 @@ using Xunit;
 namespace CyveVo.Tests
 {
     /// <summary>
-    /// The rules that the support library's jobs rest on.
+    /// The rules that the support library's requests and readers rest on.
     /// </summary>
     public class SupportLibraryRuleTests
     {

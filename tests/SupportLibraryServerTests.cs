@@ -17,10 +17,10 @@ using Xunit;
 namespace CyveVo.Tests
 {
     /// <summary>
-    /// Each job of the support library, through ToolkitHelper and the managers, against the toolkit
-    /// server stand-in.
+    /// The support library's requests and replies, through ToolkitHelper and the managers, against
+    /// the toolkit server stand-in.
     /// </summary>
-    public sealed class SupportLibraryJobTests : IDisposable
+    public sealed class SupportLibraryServerTests : IDisposable
     {
         private const int SAVED_VIEW = (int)AdapterViewItem.AdapterViewItemType.Saved;
         private const int FAVORITES_VIEW = (int)AdapterViewItem.AdapterViewItemType.Favorites;

@@ -13,16 +13,16 @@ using Canvas = CyveVo.iMed4Web.Controls.SignatureCanvas;
 namespace CyveVo.Tests
 {
     /// <summary>
-    /// Each signature capture job, through SignatureCanvas as a page hosts it or through the capture
-    /// devices as the canvas makes them, on the mouse or the stand-in devices.
+    /// Signature capture from start to end, through SignatureCanvas as a page hosts it or through
+    /// the capture devices as the canvas makes them, on the mouse or the stand-in devices.
     /// </summary>
-    public sealed class SignatureCaptureJobTests : IDisposable
+    public sealed class SignatureCaptureTests : IDisposable
     {
         private readonly Form _form = new Form();
         private readonly Panel _panel = new Panel();
         private readonly StandInDevices _devices = new StandInDevices();
 
-        public SignatureCaptureJobTests()
+        public SignatureCaptureTests()
         {
             _form.Controls.Add(_panel);
         }
